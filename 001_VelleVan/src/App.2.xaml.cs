@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace VelleVan
+{
+    public partial class App : Application
+    {
+        public App()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+using VelleVan.Resources;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Essentials;
+
+namespace VelleVan
+{
+    public partial class LibraryItemPage : ContentPage
+    {
+    }
+}

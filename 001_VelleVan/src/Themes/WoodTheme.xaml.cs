@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelleVan.Themes
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WoodTheme : ResourceDictionary
+    {
+        /// <summary>
+        /// Loads the PrimaryAccent and SecondaryAccent colours declared in the paired XAML.
+        /// </summary>
+        public WoodTheme()
+        {
+            InitializeComponent();
+        }
+    }
+}
