@@ -1,9 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using VelleVan.Helpers;
 using VelleVan.Models;
 using Todoist.Net.Models;
-using Xamarin.CommunityToolkit.ObjectModel;
 
 namespace VelleVan
 {

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Contracts;
 using VelleVan.Models;
 using System.Net.Http;
 

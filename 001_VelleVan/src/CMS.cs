@@ -26,6 +26,13 @@ namespace VelleVan
     {
         public static HttpClient client;
 
+        /// <summary>
+        /// The school portal's address and the app backend's, without a trailing slash; the
+        /// environment variables VELLEVAN_SITE and VELLEVAN_ENDPOINT point them elsewhere.
+        /// </summary>
+        public static string site = Environment.GetEnvironmentVariable("VELLEVAN_SITE") ?? "https://www.school-cms.example";
+        public static string endpoint = Environment.GetEnvironmentVariable("VELLEVAN_ENDPOINT") ?? "https://api.velle-van.example";
+
         public static string userID;
         public static string passwordRaw;
 
@@ -83,7 +90,7 @@ namespace VelleVan
                 userID = _userid;
                 passwordRaw = _password;
 
-                var baseAddress = new Uri("https://www.school-cms.example/login/");
+                var baseAddress = new Uri(site + "/login/");
 
                 // The cookie container is restored from storage and reused. A session that is
                 // still valid can then pass the cookie check below without resending the password.
@@ -134,7 +141,7 @@ namespace VelleVan
                 // saved again.
                 if (forgetCookie == false)
                 {
-                    HttpResponseMessage tesr = await client.GetAsync("https://www.school-cms.example/user/" + userID + "/");
+                    HttpResponseMessage tesr = await client.GetAsync(site + "/user/" + userID + "/");
                     if (tesr.StatusCode == System.Net.HttpStatusCode.OK)
                     {
                         Filewrite.SaveHTTPClient(cookieContainer);
@@ -147,7 +154,7 @@ namespace VelleVan
                 // before hashing. A reply that is not JSON makes DeserializeObject throw, which
                 // ends in the "900" result.
                 var encryptionDigest =
-                    JsonConvert.DeserializeObject<Encryption>(await(await client.PostAsync("https://www.school-cms.example/user/encryption/",
+                    JsonConvert.DeserializeObject<Encryption>(await(await client.PostAsync(site + "/user/encryption/",
                         new StringContent("psid=" + userID))).Content.ReadAsStringAsync());
                 var hashPassword = "";
                 using (var md5Hash = MD5.Create())
@@ -180,7 +187,7 @@ namespace VelleVan
                 };
                 var request = new HttpRequestMessage
                 {
-                    RequestUri = new Uri("https://www.school-cms.example/user/interface/app/login_authentication/"),
+                    RequestUri = new Uri(site + "/user/interface/app/login_authentication/"),
                     Method = HttpMethod.Post,
                     Content = new FormUrlEncodedContent(pairs)
                 };
@@ -243,7 +250,7 @@ namespace VelleVan
                 if (DateTime.Now.Month < 8) year--;
                 values.Add("theyear", year.ToString());
 
-                var response = await client.PostAsync("https://www.school-cms.example/user/getstudentcourse/", new FormUrlEncodedContent(values));
+                var response = await client.PostAsync(site + "/user/getstudentcourse/", new FormUrlEncodedContent(values));
                 var str = await response.Content.ReadAsStringAsync();
                 // A null timetable from a parse failure is still assigned and cached.
                 MainProgram.TimetableDay = await ParseTimetable(str);
@@ -524,7 +531,7 @@ namespace VelleVan
             try
             {
                 var data = await
-                    (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/assessment/list/")).Content
+                    (await client.GetAsync(site + "/user/" + userID + "/assessment/list/")).Content
                     .ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(data);
@@ -620,7 +627,7 @@ namespace VelleVan
             if (!verify) return 0;
             try
             {
-                var questef = "https://www.school-cms.example/user/" + userID + "/homework/";
+                var questef = site + "/user/" + userID + "/homework/";
                 var data = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(data);
@@ -686,7 +693,7 @@ namespace VelleVan
             if (!verify) return new Homeworks();
             try
             {
-                var questef = $"https://www.school-cms.example/user/{userID}/homework/{page}/";
+                var questef = $"{site}/user/{userID}/homework/{page}/";
                 var data = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
                 Homeworks packed = new Homeworks();
                 packed.homeworks = new List<Homework>();
@@ -746,7 +753,7 @@ namespace VelleVan
             if (!verify) return new List<AttendanceRecord>();
             try
             {
-                var questef = "https://www.school-cms.example/user/" + userID + "/attendance/";
+                var questef = site + "/user/" + userID + "/attendance/";
                 var data = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(data);
@@ -852,7 +859,7 @@ namespace VelleVan
 
             try
             {
-                var questef = "https://www.school-cms.example/user/" + userID + "/student/examtimetable/";
+                var questef = site + "/user/" + userID + "/student/examtimetable/";
                 var strings = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
@@ -905,7 +912,7 @@ namespace VelleVan
             VelleVan.Models.Profile profile = new VelleVan.Models.Profile();
             try
             {
-                var questef = "https://www.school-cms.example/user/" + userID + "/";
+                var questef = site + "/user/" + userID + "/";
                 var strings = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
@@ -959,7 +966,7 @@ namespace VelleVan
                     { "block_ID", "daily_bulletin_page_content"},
                     { "category", "public"}
                 };
-                var strings = await (await client.PostAsync("https://www.school-cms.example/user/ajax/get_page_content/", new FormUrlEncodedContent(values))).Content.ReadAsStringAsync();
+                var strings = await (await client.PostAsync(site + "/user/ajax/get_page_content/", new FormUrlEncodedContent(values))).Content.ReadAsStringAsync();
                 // Replies shorter than 10 characters are treated as no bulletins and are not
                 // cached.
                 if (strings.Length < 10) return bulletins;
@@ -1107,7 +1114,7 @@ namespace VelleVan
             try
             {
                 return (
-                    await client.GetAsync("https://www.school-cms.example/user/" + userID + "/homework/marktofinished/" +
+                    await client.GetAsync(site + "/user/" + userID + "/homework/marktofinished/" +
                                           ID + "/")).IsSuccessStatusCode;
             }
             catch (TaskCanceledException)
@@ -1150,7 +1157,7 @@ namespace VelleVan
                 // The timestamp is taken before the request, so concurrent callers in the same
                 // minute skip the check even if this request then fails.
                 LastLogin = DateTime.Now;
-                var result = await client.GetAsync("https://www.school-cms.example/user/" + userID + "/");
+                var result = await client.GetAsync(site + "/user/" + userID + "/");
                 if (result.StatusCode == System.Net.HttpStatusCode.OK) return true;
                 else
                 {
@@ -1183,7 +1190,7 @@ namespace VelleVan
             if (!await VerifyLoginState() || i <= 0) return new List<Notice>();
             try
             {
-                var strings = await (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/")).Content.ReadAsStringAsync();
+                var strings = await (await client.GetAsync(site + "/user/" + userID + "/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 var result = new List<Notice>();
@@ -1236,7 +1243,7 @@ namespace VelleVan
             {
                 // The same ECA page as GetECAAttendance is used, but this method reads the second
                 // 'mark_tabl a12' table.
-                var strings = await (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/ecaclass/student/" + userID + "/")).Content.ReadAsStringAsync();
+                var strings = await (await client.GetAsync(site + "/user/" + userID + "/ecaclass/student/" + userID + "/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 // The first row is the header. Cells are at odd child positions 3 to 17, because
@@ -1283,7 +1290,7 @@ namespace VelleVan
                 return new List<Report>();
             try
             {
-                var strings = await (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/report/")).Content.ReadAsStringAsync();
+                var strings = await (await client.GetAsync(site + "/user/" + userID + "/report/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 var rows = doc.DocumentNode.SelectNodes("//table[@class='mark_tabl a12']");
@@ -1340,7 +1347,7 @@ namespace VelleVan
             try
             {
                 // href is a path starting at the site root, appended directly to the host.
-                report.HtmlData = await (await client.GetAsync("https://www.school-cms.example" + href)).Content.ReadAsStringAsync();
+                report.HtmlData = await (await client.GetAsync(site + href)).Content.ReadAsStringAsync();
                 report.Success = true;
                 mainContent.LoadHtml(report.HtmlData);
             }
@@ -1437,7 +1444,7 @@ namespace VelleVan
                     { "theday", date.ToString("yyyy-MM-dd") },
                     { "kind", "-1"}
                 };
-                var strings = await (await client.PostAsync("https://www.school-cms.example/user/getcalendarbyday/", new FormUrlEncodedContent(values))).Content.ReadAsStringAsync();
+                var strings = await (await client.PostAsync(site + "/user/getcalendarbyday/", new FormUrlEncodedContent(values))).Content.ReadAsStringAsync();
                 var result = new List<CalendarEvent>();
                 //rows = 1 means there is no event that day
                 var obj = (JObject)JsonConvert.DeserializeObject(strings);
@@ -1499,7 +1506,7 @@ namespace VelleVan
             if (!await VerifyLoginState() || i <= 0) return null;
             try
             {
-                var page = await (await client.GetAsync("https://www.school-cms.example" + href)).Content.ReadAsStringAsync();
+                var page = await (await client.GetAsync(site + href)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(page);
                 // Returns the inner HTML of the first 'cn_div' block. A missing block throws, is
@@ -1526,7 +1533,7 @@ namespace VelleVan
             if (!await VerifyLoginState() || i <= 0) return null;
             try
             {
-                var page = await (await client.GetAsync("https://www.school-cms.example" + href)).Content.ReadAsStringAsync();
+                var page = await (await client.GetAsync(site + href)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(page);
                 return doc.DocumentNode.SelectSingleNode("//div[contains(@class, 'msncontent')]").InnerHtml;
@@ -1553,7 +1560,7 @@ namespace VelleVan
             if (!await VerifyLoginState() || i <= 0) return null;
             try
             {
-                var page = await (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/")).Content.ReadAsStringAsync();
+                var page = await (await client.GetAsync(site + "/user/" + userID + "/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(page);
                 var datas = doc.DocumentNode.SelectSingleNode("//div[@class='sname']").InnerText;
@@ -1598,7 +1605,7 @@ namespace VelleVan
             if (!await VerifyLoginState() || i <= 0) return null;
             try
             {
-                var strings = await (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/ecaclass/student/" + userID + "/")).Content.ReadAsStringAsync();
+                var strings = await (await client.GetAsync(site + "/user/" + userID + "/ecaclass/student/" + userID + "/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 // The first 'mark_tabl a12' table is used, with its header row removed.
@@ -1665,7 +1672,7 @@ namespace VelleVan
             if (!await VerifyLoginState() || i <= 0) return new List<Leave>();
             try
             {
-                var strings = await (await client.GetAsync("https://www.school-cms.example/user/" + userID + "/studentleave/list/ps/")).Content.ReadAsStringAsync();
+                var strings = await (await client.GetAsync(site + "/user/" + userID + "/studentleave/list/ps/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 var result = new List<Leave>();
@@ -1714,7 +1721,7 @@ namespace VelleVan
                 // September 2024 gives 2024, the same as GetTimetable.
                 int year = DateTime.Now.Year - 1;
                 if (DateTime.Now.Month >= 8) year++;
-                var strings = await (await client.GetAsync($"https://www.school-cms.example/user/{userID}/achievement/summary_detail_print/{year}/")).Content.ReadAsStringAsync();
+                var strings = await (await client.GetAsync($"{site}/user/{userID}/achievement/summary_detail_print/{year}/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 var result = new List<AchivementStrand>();
@@ -1791,7 +1798,7 @@ namespace VelleVan
                 if (DateTime.Now.Month < 8) year--;
                 values.Add("theyear", year.ToString());
             
-                var response = await client.PostAsync("https://www.school-cms.example/user/getstudentcoursedetail/", new FormUrlEncodedContent(values));
+                var response = await client.PostAsync(site + "/user/getstudentcoursedetail/", new FormUrlEncodedContent(values));
                 var str = await response.Content.ReadAsStringAsync();
                 var obj = (JObject)JsonConvert.DeserializeObject(str);
                 var resp = (string)obj["html_str"];
@@ -1947,7 +1954,7 @@ namespace VelleVan
             try
             {
                 if (!await VerifyLoginState()) return res;
-                var questef = "https://www.school-cms.example/user/" + userID + "/curriculum/";
+                var questef = site + "/user/" + userID + "/curriculum/";
                 var strings = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);

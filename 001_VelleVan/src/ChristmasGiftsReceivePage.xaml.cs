@@ -1,5 +1,4 @@
 using System;
-using VelleVan.Model;
 using Xamarin.Forms;
 
 namespace VelleVan

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using System.Collections.Generic;
-using VelleVan.Extensions;
 
 namespace VelleVan
 {

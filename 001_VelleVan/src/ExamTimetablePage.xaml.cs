@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Calendars;
 using Plugin.Calendars.Abstractions;
+using CalendarEvent = Plugin.Calendars.Abstractions.CalendarEvent;
 using Microsoft.AppCenter.Analytics;
 
 namespace VelleVan

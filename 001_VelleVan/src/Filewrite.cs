@@ -15,7 +15,7 @@ namespace VelleVan{
         /// Cookies are stored and read back against this one site, so cookies for other hosts are
         /// never saved.
         /// </summary>
-        static readonly Uri cookieSite = new Uri("https://www.college.example");
+        static readonly Uri cookieSite = new Uri(CMS.site);
 
         /// <summary>
         /// Plain JSON shape of a Cookie, since only these fields are written to and read from the
@@ -127,7 +127,7 @@ namespace VelleVan{
                 // If the file doesn't exist, there are no cookies to load.
                 CookieContainer CookieJar = ReadCookieFile();
 
-                foreach (Cookie c in CookieJar.GetCookies(new Uri("https://www.college.example"))){
+                foreach (Cookie c in CookieJar.GetCookies(cookieSite)){
                     all_cookies.Add(c);
                 }
                 return all_cookies;

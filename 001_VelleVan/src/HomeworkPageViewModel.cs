@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.UI.Views;
-using ProgressRing.Forms.Plugin;
 
 namespace VelleVan
 {

@@ -2,13 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using Rg.Plugins.Popup.Services;
 using VelleVan.Models;
-using VelleVan.Statics;
-using VelleVan.Views.Popups;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
 using P42.Utils;
-using VelleVan.Views.MainViews;
 
 
 namespace VelleVan

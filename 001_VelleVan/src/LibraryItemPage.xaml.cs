@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-using VelleVan.Resources;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using System.ComponentModel;
 
-using VelleVan.Resources;
 using Xamarin.CommunityToolkit.UI.Views;
 
 namespace VelleVan

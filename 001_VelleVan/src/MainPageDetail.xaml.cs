@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Plugin.Calendar.Models;
 using Rg.Plugins.Popup.Extensions;
 using VelleVan.Models;
 using Xamarin.Essentials;

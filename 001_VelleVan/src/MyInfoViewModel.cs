@@ -1,4 +1,3 @@
-using Com.OneSignal;
 using Newtonsoft.Json.Linq;
 using System;
 using Xamarin.Forms;

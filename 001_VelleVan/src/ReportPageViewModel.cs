@@ -31,7 +31,7 @@ namespace VelleVan
                 // root, so it must be a path that starts with "/".
                 webSource = new UrlWebViewSource
                 {
-                    Url = "https://www.school.example"+href
+                    Url = CMS.site+href
                 };
                 // Set to Success directly so the web view shows, instead of the records list.
                 customState(LayoutState.Success);

@@ -10,7 +10,6 @@ namespace VelleVan
     using Xamarin.Forms;
     using VelleVan.Models;
     using Xamarin.Forms.Internals;
-    using Xamarin.CommunityToolkit.Extensions;
     using System.Collections.Generic;
 
     public class ChartView

@@ -1,4 +1,3 @@
-using VelleVan.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VelleVan.Classes.Models;
-using VelleVan.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using P42.Forms;
 using VelleVan.Models;
 using System;
 using System.Collections.ObjectModel;

@@ -12,10 +12,9 @@ namespace VelleVan
         public TimetablePageDesktop()
         {
             InitializeComponent();
-            // Two separate instances: the one stored in MainProgram.timetablePage is not this
-            // page's BindingContext.
+            // The instance stored in MainProgram.timetablePage is this page's BindingContext.
             MainProgram.timetablePage = new TimetablePageDesktopViewModel();
-            BindingContext = new TimetablePageDesktopViewModel();
+            BindingContext = MainProgram.timetablePage;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace VelleVan
             {
                 // A missing or unreadable cache makes deserialisation throw or return null; the
                 // empty catch then leaves the card unchanged until Refresh runs.
-                string cmsresult = await Filewrite.loadDataByKey("ExamTimetble", "");
+                string cmsresult = await Filewrite.loadDataByKey("ExamTimetable", "");
                 List<Exam> examTimetable = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Exam>>(cmsresult);
                 await UpdateData(examTimetable);
             }

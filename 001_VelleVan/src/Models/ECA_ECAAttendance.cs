@@ -46,19 +46,6 @@ namespace VelleVan.Models
         public DateTime modifiedDate { get; set; }
     }
 
-    public class ECAAttendance {
-        public int attendanceID { get; set; }
-        public string activeYear { get; set; }
-        public DateTime calendarDate { get; set; }
-        public string attendanceCode { get; set; }
-        public string dayType { get; set; }
-        public int minutesPossible { get; set; }
-        public int minutesAbsent { get; set; }
-        public decimal percentPresent { get; set; }
-        public string conductCode { get; set; }
-        public string detailText { get; set; }
-    }
-
     public class ECAContact
     {
         public string lastName { get; set; }

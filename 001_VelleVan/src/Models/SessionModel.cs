@@ -21,10 +21,8 @@ namespace VelleVan.Models
     public class Session : INotifyPropertyChanged
     {
         /// <summary>
-        /// JsonIgnore here has no effect, because a public field without a getter is still
-        /// serialized by Newtonsoft by default.
+        /// The weekday index (0 is Monday); a public field, so Newtonsoft keeps it in the cache.
         /// </summary>
-        [JsonIgnore]
         public int day;
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -1,0 +1,9 @@
+namespace VelleVan
+{
+    /// <summary>
+    /// One entry of the backend's flower list (HttpManager.GetFlowers), read from its JSON.
+    /// </summary>
+    public class Flower
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+
+namespace VelleVan.Droid
+{
+    [Activity(Label = "VelleVan", Icon = "@mipmap/icon", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation | ConfigChanges.UiMode | ConfigChanges.ScreenLayout | ConfigChanges.SmallestScreenSize)]
+    public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            Rg.Plugins.Popup.Popup.Init(this);
+            global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
+            App.Init(new ReviewPrompt());
+            LoadApplication(new App());
+        }
+    }
+}
