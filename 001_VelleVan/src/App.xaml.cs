@@ -23,6 +23,9 @@ namespace VelleVan
             InitializeComponent();
 
             MainPage = new MainPageDetail();
+            // Hooks homework sync to the refreshes and restores the stored Todoist and Trello
+            // connections.
+            Synchronizer.Init();
             BindingContext = new AppViewModel();
 
             OneSignal.Default.Initialize("ONESIGNAL_APP_ID");

@@ -188,10 +188,11 @@ namespace VelleVan {
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
-            // Page-level resources win; otherwise the application dictionary is used, whose
-            // indexer throws if the key is missing there too, so every theme key must exist in one
-            // of them.
-            return Application.Current.Resources[key];
+            // Page-level resources win; otherwise the application dictionary is used. TryGetValue
+            // also finds keys of a dictionary merged by Source (App.xaml's themes), which the
+            // indexer misses; a key missing from both gives null.
+            Application.Current.Resources.TryGetValue(key, out var appValue);
+            return appValue;
         }
 
 		/// <summary>

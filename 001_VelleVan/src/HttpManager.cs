@@ -359,7 +359,25 @@ namespace VelleVan
 
         public static async Task<string> SendLeaveEmail(LeaveEmail email)
         {
-            return "";
+            try
+            {
+                Dictionary<string, string> postData = new Dictionary<string, string>();
+                postData.Add("sid", email.sid);
+                postData.Add("name", email.name);
+                postData.Add("sirname", email.sirname);
+                postData.Add("day", email.day.ToString("yyyy-MM-dd"));
+                postData.Add("duration", email.duration.ToString());
+
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, CMS.endpoint + "/today/v2/leave/email");
+                request.Content = new FormUrlEncodedContent(postData);
+                HttpResponseMessage response = await SendRequest(request);
+                return await response.Content.ReadAsStringAsync();
+            }
+            catch (Exception e)
+            {
+                ReportError(e);
+                return "Sent Failed";
+            }
         }
 
         public static async Task<string> RequestSigning(string signature)
