@@ -25,9 +25,10 @@ namespace VelleVan.Servers
             Post(app, "/endpoint/verify", Verify);
             app.MapGet("/today/version", () => Results.Text(data.Version));
             app.MapGet("/today/capabilities/enabled", (string sid) => Results.Text(data.FindStudent(sid ?? "")?.Capabilities == true ? "yes" : "no"));
-            app.MapGet("/today/events", () => Json(data.Events.Select(e => new
+            app.MapGet("/today/events", (HttpContext c) => Json(data.Events.Select(e => new
             {
-                id = e.Id, createTime = DateTime.Today.AddDays(e.Created), active = e.Active, priority = e.Priority, title = e.Title, type = e.Type, link = e.Link,
+                id = e.Id, createTime = DateTime.Today.AddDays(e.Created), active = e.Active, priority = e.Priority, title = e.Title, type = e.Type,
+                link = c.Request.Scheme + "://" + c.Request.Host + e.Link,
             })));
 
             Post(app, "/today/teachers/fullname/by_short", c => WithToken(c, async s =>
