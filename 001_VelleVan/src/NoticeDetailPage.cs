@@ -19,6 +19,8 @@ namespace VelleVan
         public async void Initialize()
         {
             string d = await CMS.GetNoticeContent(href, 3); 
+            // On a null result the placeholder content stays and the title remains empty.
+            if (d == null) return;
             // The fetched notice gets the same wrapping as the placeholder before it is shown.
             d = GetOvverideRes(d);
 
