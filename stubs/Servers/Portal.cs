@@ -216,7 +216,7 @@ namespace VelleVan.Servers
 
         /// Morning registration (FetchMorningRegistration): the first "mark_tabl a12" table, direct
         /// tr children, td0 = full day name, td1 = lines split on "\n"; the line starting with "MR"
-        /// is "MR (start-end) (room)".
+        /// is "MR (start-end) MR-class (room)": the app reads the class after the last "-".
         string Curriculum(Student s)
         {
             var b = new StringBuilder("<table class=\"mark_tabl a12\">\n<tr><th>Day</th><th>Sessions</th></tr>\n");
@@ -224,7 +224,7 @@ namespace VelleVan.Servers
             {
                 b.Append("<tr><td>").Append(DayNames[d]).Append("</td><td>\n");
                 if (data.MorningRegistration.TryGetValue(DayNames[d], out var mr))
-                    b.Append("MR (").Append(E(mr.Time)).Append(") (").Append(E(mr.Room)).Append(")<br>\n");
+                    b.Append("MR (").Append(E(mr.Time)).Append(") MR-").Append(E(s.Class)).Append(" (").Append(E(mr.Room)).Append(")<br>\n");
                 if (data.Timetable.TryGetValue(DayNames[d], out var cells))
                     foreach (var p in Periods)
                         if (cells.TryGetValue(p, out var cell))
