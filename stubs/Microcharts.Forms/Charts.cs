@@ -1,6 +1,9 @@
 // Stand-in for Microcharts and Microcharts.Forms: charts keep their entries and settings, and the
-// chart view holds the chart it is given (there is no drawing without a renderer).
+// chart view holds the chart it is given and, with no renderer to draw it, shows it as a line of
+// text: the chart's kind and its entries' values.
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using SkiaSharp;
 using Xamarin.Forms;
 
@@ -43,9 +46,12 @@ namespace Microcharts
 
 namespace Microcharts.Forms
 {
-    public class ChartView : View
+    public class ChartView : ContentView
     {
-        public static readonly BindableProperty ChartProperty = BindableProperty.Create(nameof(Chart), typeof(Chart), typeof(ChartView));
+        public static readonly BindableProperty ChartProperty = BindableProperty.Create(nameof(Chart), typeof(Chart), typeof(ChartView),
+            propertyChanged: (b, o, n) => ((ChartView)b).Content = n is Chart chart
+                ? new Label { Text = chart.GetType().Name + ": " + string.Join(" ", (chart.Entries ?? Enumerable.Empty<ChartEntry>()).Select(e => e.Value.ToString("0.#", CultureInfo.InvariantCulture))) }
+                : null);
 
         public Chart Chart
         {
