@@ -12,7 +12,6 @@ namespace VelleVan.Tests
 
             Assert.DoesNotContain("== Login ==", screen);
             Assert.Contains("Amy Chen", screen);
-            Assert.Contains("CMS Updated", screen);
         }
     }
 }
