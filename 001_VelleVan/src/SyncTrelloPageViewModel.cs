@@ -120,8 +120,13 @@ namespace VelleVan
             // The modal is closed before verification so the busy state is visible on this page.
             await page.Navigation.PopModalAsync();
             // isConnected is only ever set to true here; a failed verification leaves the previous
-            // value.
-            if (await Synchronizer.TrelloVerification(code)) isConnected = true;
+            // value. The new token's boards are loaded as Init loads them.
+            if (await Synchronizer.TrelloVerification(code))
+            {
+                isConnected = true;
+                iboards = await Synchronizer.TrelloGetBoards();
+                boards = new ObservableCollection<string>(iboards.Select(x => x.Name));
+            }
             isRunning = false;
             login = true;        
         }

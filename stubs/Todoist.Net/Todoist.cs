@@ -118,17 +118,10 @@ namespace Todoist.Net
                 var accounts = JsonConvert.DeserializeObject<List<Account>>(reader.ReadToEnd());
                 if (!accounts.Any(a => a.email == email && a.password == password))
                 {
-                    throw new HttpRequestException("Todoist login failed: wrong e-mail or password");
+                    throw new System.Net.Http.HttpRequestException("Todoist login failed: wrong e-mail or password");
                 }
             }
             return Task.FromResult<ITodoistClient>(new TodoistClient(email));
-        }
-    }
-
-    public class HttpRequestException : Exception
-    {
-        public HttpRequestException(string message) : base(message)
-        {
         }
     }
 
