@@ -87,10 +87,6 @@ namespace VelleVan.Servers
                         g.Id, recipient = g.Recipient, sender = g.Sender, message = g.Message, date = g.Date,
                     }).ToList()));
             }));
-            Get(app, "/today/v2/christmas/giftcount", c => WithToken(c, s =>
-            {
-                lock (state) return Task.FromResult(Results.Text(state.Gifts.Count(g => g.Recipient == s.Id).ToString()));
-            }));
             Get(app, "/today/v2/christmas/canSend", c => WithToken(c, s =>
             {
                 lock (state) return Task.FromResult(Results.Text(SentToday(s.Id).ToString()));
@@ -126,15 +122,6 @@ namespace VelleVan.Servers
                         Sid = s.Id, Name = form["name"], Sirname = form["sirname"], Day = day.Date, Duration = duration, Received = DateTime.Now,
                     });
                 return Results.Text("Leave e-mail sent for " + day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + " (" + LeaveDurations[duration] + ")");
-            }));
-            // What was sent, for whoever wants to check (not called by the app).
-            Get(app, "/today/v2/leave/email", c => WithToken(c, s =>
-            {
-                lock (state)
-                    return Task.FromResult(Json(state.LeaveEmails.Where(l => l.Sid == s.Id).Select(l => new
-                    {
-                        sid = l.Sid, name = l.Name, sirname = l.Sirname, day = l.Day.ToString("yyyy-MM-dd"), duration = l.Duration, received = l.Received,
-                    }).ToList()));
             }));
         }
 

@@ -51,7 +51,6 @@ namespace VelleVan.Servers
             app.MapGet("/user/{id}/studentleave/list/ps/", (HttpContext c, string id) => Html(c, id, Leave));
             app.MapGet("/notice/view/{nid:int}/", (HttpContext c, int nid) => Html(c, null, s => Notice(nid)));
             app.MapGet("/bulletin/view/{bid:int}/", (HttpContext c, int bid) => Html(c, null, s => Bulletin(bid)));
-            app.MapGet("/images/{name}.png", (string name) => Results.File(Png.Solid(name == "absent" ? "#E53935" : "#43A047", 16, 16), "image/png"));
 
             Post(app, "/user/getstudentcourse/", Timetable);
             Post(app, "/user/getstudentcoursedetail/", Courses);
