@@ -160,6 +160,7 @@ namespace VelleVan
                 // Stamped before the fetch starts, so AppAppear does not queue another refresh
                 // within 30 seconds even if this one is slow.
                 lastRefresh = DateTime.Now;
+                Filewrite.saveDataByKey("lastrefresh", lastRefresh.ToString());
                 await UpdateCMSCoreData();
                 UpdateUserMeta(await Filewrite.loadDataByKey("Username", ""));
                 // The update check runs at most once an hour; with no stored time, the default of
