@@ -1,18 +1,67 @@
+using VelleVan.Device;
 using Xunit;
 
 namespace VelleVan.Tests
 {
-    public class SignInTests
+    public class J01SignInTests
     {
+        /// <summary>Fills the Login page and taps Login; returns the screen once the app is quiet.</summary>
+        internal static string SignIn(Phone p, string user, string password, bool remember = true)
+        {
+            p.Run("type " + TestApp.Number(p.Screen(), "Entry (Student ID)") + " " + user);
+            p.Run("type " + TestApp.Number(p.Screen(), "Entry (Password)") + " " + password);
+            if (remember)
+            {
+                p.Tap("CheckBox");
+            }
+            return p.Tap("Button \"Login\"");
+        }
+
         [Fact]
         public void StudentSignsInAndHomeShowsTheirName()
         {
-            var p = TestApp.SignedIn();
-            var screen = p.Screen();
+            var screen = SignIn(TestApp.Start(), TestApp.Student, TestApp.Password);
 
             Assert.DoesNotContain("== Login ==", screen);
             Assert.Contains("Amy Chen", screen);
             Assert.Contains("CMS Updated", screen);
+        }
+
+        [Fact]
+        public void EmptyNameParentIdAndWrongPasswordAreRefused()
+        {
+            var p = TestApp.Start();
+            Assert.Contains("No Username (410)", p.Tap("Button \"Login\""));
+            p.Tap("Button \"OK\"");
+
+            Assert.Contains("暂不支持家长账号登陆 (411)", SignIn(p, "p12345", "apple123", false));
+            p.Tap("Button \"OK\"");
+
+            var screen = SignIn(p, "s12345", "wrong", false);
+            Assert.Contains("Login Failed", screen);
+            screen = p.Tap("Button \"OK\"");
+            Assert.Contains("== Login ==", screen);
+            Assert.Contains("Entry (Student ID)", screen);
+            Assert.DoesNotContain("CMS Updated", screen);
+        }
+    }
+
+    public class J02StartSignedInTests
+    {
+        [Fact]
+        public void RememberedStudentStartsSignedInOthersSeeLogin()
+        {
+            TestApp.SignedIn();
+            var p = TestApp.Restart();
+            var screen = p.Screen();
+            Assert.DoesNotContain("== Login ==", screen);
+            Assert.Contains("Amy Chen", screen);
+            Assert.Contains("CMS Updated", screen);
+            Assert.Contains("Morning Registration", p.Run("tab 2"));
+            Assert.Contains("Maths-10A", p.Run("tab 3"));
+
+            J01SignInTests.SignIn(TestApp.Start(), "s12345", "apple123", false);
+            Assert.Contains("== Login ==", TestApp.Restart().Screen());
         }
     }
 }
