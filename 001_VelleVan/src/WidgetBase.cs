@@ -1,5 +1,3 @@
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -10,7 +8,7 @@ namespace VelleVan
     /// Bindable base for a Home widget card: name, title, context lines and footer, whether it
     /// shows, and how relevant it is now (the board is sorted by Relevancy), plus a tap command.
     /// </summary>
-    public class WidgetBase : INotifyPropertyChanged
+    public class WidgetBase : BasePageViewModel
     {
         private string _widgetName;
         private string _title;
@@ -19,12 +17,6 @@ namespace VelleVan
         private string _footer;
         private bool _visible;
         private int _relevancy;
-
-        public event PropertyChangedEventHandler PropertyChanged;
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
 
         /// <summary>
         /// Set by subclasses once their data has been shown at least once.
@@ -96,14 +88,6 @@ namespace VelleVan
         {
             get => _relevancy;
             set => SetProperty(ref _relevancy, value);
-        }
-
-        private void SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = "")
-        {
-            if (Equals(storage, value))
-                return;
-            storage = value;
-            NotifyPropertyChanged(propertyName);
         }
     }
 }
