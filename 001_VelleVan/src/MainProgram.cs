@@ -327,6 +327,7 @@ namespace VelleVan
             try
             {
                 await HttpManager.GetUserTheme();
+                christmasGiftCount = await HttpManager.GetChristmasGiftsCount();
                 RefreshTheme();
                 if (DeviceInfo.Platform == DevicePlatform.iOS)
                 {

@@ -87,6 +87,10 @@ namespace VelleVan.Servers
                         g.Id, recipient = g.Recipient, sender = g.Sender, message = g.Message, date = g.Date,
                     }).ToList()));
             }));
+            Get(app, "/today/v2/christmas/giftcount", c => WithToken(c, s =>
+            {
+                lock (state) return Task.FromResult(Results.Text(state.Gifts.Count(g => g.Recipient == s.Id).ToString()));
+            }));
             Get(app, "/today/v2/christmas/canSend", c => WithToken(c, s =>
             {
                 lock (state) return Task.FromResult(Results.Text(SentToday(s.Id).ToString()));

@@ -111,6 +111,9 @@ namespace VelleVan.Tests
             screen = p.Run("back");
             Assert.Contains("== Home ==", screen);
             Assert.Contains("WebView (HTML): <html><body><h1>Snowfall</h1>", screen);
+            // Its gifts are the gifts Amy has received (two in the data file).
+            var html = Account.Elements().OfType<WebView>().Select(w => w.Source).OfType<HtmlWebViewSource>().Single(h => h.Html.Contains("<h1>Snowfall</h1>")).Html;
+            Assert.Contains("spawnGifts(2);", html);
         }
     }
 
