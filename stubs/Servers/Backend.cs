@@ -54,6 +54,7 @@ namespace VelleVan.Servers
                 {
                     if (id == "default") state.Themes.Remove(s.Id);
                     else state.Themes[s.Id] = id;
+                    state.Save();
                 }
                 return Results.Text("success");
             }));
@@ -107,6 +108,7 @@ namespace VelleVan.Servers
                 {
                     if (SentToday(s.Id) >= GiftsPerDay) return Results.Text("at most " + GiftsPerDay + " gifts a day");
                     state.Gifts.Add(new Gift { Id = state.Gifts.Count + 1, Sender = s.Id, Recipient = recipient, Message = message, Date = DateTime.Now });
+                    state.Save();
                 }
                 return Results.Text("success");
             }));
@@ -121,10 +123,13 @@ namespace VelleVan.Servers
                 if (!int.TryParse(form["duration"], out var duration) || duration < 0 || duration >= LeaveDurations.Length)
                     return Results.Text("duration must be 0 (full day), 1 (morning) or 2 (afternoon)", statusCode: 400);
                 lock (state)
+                {
                     state.LeaveEmails.Add(new LeaveEmailRecord
                     {
                         Sid = s.Id, Name = form["name"], Sirname = form["sirname"], Day = day.Date, Duration = duration, Received = DateTime.Now,
                     });
+                    state.Save();
+                }
                 return Results.Text("Leave e-mail sent for " + day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + " (" + LeaveDurations[duration] + ")");
             }));
         }

@@ -1,6 +1,7 @@
 // Stand-in for the school portal and the app's backend: the data file (data.json) and the state
 // kept while the server runs (salts, sessions, tokens, finished homework, chosen themes, gifts,
-// leave e-mails).
+// leave e-mails). Given a state file, the part a real server keeps (finished homework, chosen
+// themes, gifts, leave e-mails) is read from it at start and written to it after each change.
 using System.Security.Cryptography;
 using System.Text.Json;
 
@@ -222,10 +223,41 @@ namespace VelleVan.Servers
         public readonly List<Gift> Gifts = new();
         public readonly List<LeaveEmailRecord> LeaveEmails = new();
 
-        public State(SchoolData data)
+        readonly string file; // the state file, or null to keep everything in memory only
+        static readonly JsonSerializerOptions FileOptions = new() { IncludeFields = true, WriteIndented = true };
+
+        /// The part of the state that is written to the state file.
+        class Kept
         {
+            public Dictionary<string, HashSet<int>> Finished { get; set; } = new();
+            public Dictionary<string, string> Themes { get; set; } = new();
+            public List<Gift> Gifts { get; set; } = new();
+            public List<LeaveEmailRecord> LeaveEmails { get; set; } = new();
+        }
+
+        public State(SchoolData data, string file = null)
+        {
+            this.file = file;
+            if (file != null && File.Exists(file))
+            {
+                var kept = JsonSerializer.Deserialize<Kept>(File.ReadAllText(file), FileOptions);
+                foreach (var (sid, ids) in kept.Finished) Finished[sid] = ids;
+                foreach (var (sid, theme) in kept.Themes) Themes[sid] = theme;
+                Gifts.AddRange(kept.Gifts);
+                LeaveEmails.AddRange(kept.LeaveEmails);
+                return;
+            }
             foreach (var g in data.ChristmasGifts)
                 Gifts.Add(new Gift { Id = Gifts.Count + 1, Sender = g.Sender, Recipient = g.Recipient, Message = g.Message, Date = DateTime.Today.AddDays(g.Date) });
+        }
+
+        /// Writes the kept part to the state file, if there is one; called under lock(this) after each change.
+        public void Save()
+        {
+            if (file == null) return;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            var kept = new Kept { Finished = Finished, Themes = Themes, Gifts = Gifts, LeaveEmails = LeaveEmails };
+            File.WriteAllText(file, JsonSerializer.Serialize(kept, FileOptions));
         }
 
         public static string RandomHex(int chars) => Convert.ToHexString(RandomNumberGenerator.GetBytes(chars / 2)).ToLowerInvariant();

@@ -328,6 +328,7 @@ namespace VelleVan.Servers
             {
                 if (!state.Finished.TryGetValue(s.Id, out var set)) state.Finished[s.Id] = set = new HashSet<int>();
                 set.Add(homeworkId);
+                state.Save();
             }
             return Results.Text("ok");
         }

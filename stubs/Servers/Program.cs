@@ -9,7 +9,8 @@ namespace VelleVan.Servers
     public static class ServerHost
     {
         /// Starts portal + backend on url (e.g. "http://127.0.0.1:0" = a free port); returns the started app.
-        public static async Task<WebApplication> StartAsync(string url)
+        /// With a stateFile, what the servers are told is kept in it across restarts.
+        public static async Task<WebApplication> StartAsync(string url, string stateFile = null)
         {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             // Logs go to stderr, so stdout carries only the "Listening on" line.
@@ -20,7 +21,7 @@ namespace VelleVan.Servers
 
             var app = builder.Build();
             var data = SchoolData.Load();
-            var state = new State(data);
+            var state = new State(data, stateFile);
             new Portal(data, state).Map(app);
             new Backend(data, state).Map(app);
             await app.StartAsync();
@@ -49,12 +50,14 @@ namespace VelleVan.Servers
         public static async Task Main(string[] args)
         {
             var url = "http://127.0.0.1:0";
+            string stateFile = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--urls" && i + 1 < args.Length) url = args[i + 1];
                 else if (args[i].StartsWith("--urls=")) url = args[i].Substring("--urls=".Length);
+                else if (args[i] == "--state" && i + 1 < args.Length) stateFile = args[i + 1];
             }
-            var app = await ServerHost.StartAsync(url);
+            var app = await ServerHost.StartAsync(url, stateFile);
             Console.WriteLine("Listening on " + ServerHost.Address(app));
             Console.Out.Flush();
             await app.WaitForShutdownAsync();
