@@ -56,6 +56,13 @@ namespace VelleVan.Tests
             return phone;
         }
 
+        /// <summary>Stops the servers, as when the phone loses the network; the next Start brings up fresh ones.</summary>
+        public static void ServersDown()
+        {
+            servers.StopAsync().GetAwaiter().GetResult();
+            servers = null;
+        }
+
         /// <summary>Starts the app again on the same data, as after quitting it.</summary>
         public static Phone Restart()
         {
