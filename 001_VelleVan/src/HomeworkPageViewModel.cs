@@ -93,13 +93,13 @@ namespace VelleVan
             homeworks = new ObservableCollection<Homework>(MainProgram.Homeworks.homeworks);
             int tp = await CMS.GetHomeworkTotal();
             loadedPage = 1;
-            if (tp > 1)
+            if (tp > 0)
                 totalPages = tp;
         }
 
         public async void OnThresholdReach(object sender, EventArgs e)
         {
-            await Task.Run(() => LoadMoreHomework());
+            await LoadMoreHomework();
         }
 
         public async Task LoadMoreHomework()

@@ -1,4 +1,5 @@
 using System.Linq;
+using Xamarin.Forms;
 using Xunit;
 
 namespace VelleVan.Tests
@@ -32,6 +33,24 @@ namespace VelleVan.Tests
             screen = p.Run("tab 3");
             Assert.DoesNotContain("Recite the poem", screen);
             Assert.Contains("Exercise 4.2", screen);
+        }
+
+        [Fact]
+        public void FurtherPagesAreAddedOnTheUiThread()
+        {
+            var p = TestApp.SignedIn();
+            p.Run("wait 2");
+            var tab = (NavigationPage)((TabbedPage)Application.Current.MainPage).Children[2];
+            var homeworks = ((HomeworkPageViewModel)tab.RootPage.BindingContext).homeworks;
+            int added = 0, offUi = 0;
+            homeworks.CollectionChanged += (s, e) => { added++; if (Xamarin.Forms.Device.IsInvokeRequired) offUi++; };
+
+            p.Run("tab 3");
+            p.Run("wait");
+            p.Run("wait");
+
+            Assert.Equal(8, added);
+            Assert.Equal(0, offUi);
         }
     }
 }
