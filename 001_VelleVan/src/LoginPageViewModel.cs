@@ -51,6 +51,11 @@ namespace VelleVan
                     await Filewrite.saveDataByKeyTask("Username", this.Username);
                     await Filewrite.saveDataByKeyTask("Password", this.Password);
                 }
+                else
+                {
+                    await Filewrite.saveDataByKeyTask("RememberLogin", "false");
+                    await Filewrite.saveDataByKeyTask("Password", "");
+                }
                 Status = "Fetching information from CMS";
                 await MainProgram.RefreshGlobalData();
 

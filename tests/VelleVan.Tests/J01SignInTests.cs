@@ -44,6 +44,23 @@ namespace VelleVan.Tests
             Assert.Contains("Entry (Student ID)", screen);
             Assert.DoesNotContain("CMS Updated", screen);
         }
+
+        [Fact]
+        public void SigningInAgainWithoutRememberForgetsTheStoredLogin()
+        {
+            var p = Account.Open();
+            var screen = p.Tap("Log Out");
+            Assert.Contains("Entry (Student ID): \"s12345\"", screen);
+
+            p.Tap("CheckBox");
+            p.Tap("Button \"Login\"");
+            p.Run("wait");
+
+            screen = TestApp.Restart().Screen();
+            Assert.Contains("Entry (Student ID): \"\"", screen);
+            Assert.Contains("Entry (Password): \"\"", screen);
+            Assert.Contains("CheckBox: [ ]", screen);
+        }
     }
 
     public class J02StartSignedInTests
