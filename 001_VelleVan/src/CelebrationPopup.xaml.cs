@@ -2,7 +2,9 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -16,14 +18,15 @@ namespace VelleVan
         {
             InitializeComponent();
             // Not awaited, so the constructor returns at once and the popup removes itself three
-            // seconds after creation, whether or not it was shown by then.
+            // seconds after creation, if it is still shown then.
             Close();
         }
 
         private async void Close()
         {
             await Task.Delay(3000);
-            await Navigation.RemovePopupPageAsync(this);
+            if (PopupNavigation.Instance.PopupStack.Contains(this))
+                await Navigation.RemovePopupPageAsync(this);
         }
     }
 }
