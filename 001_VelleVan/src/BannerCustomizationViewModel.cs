@@ -45,7 +45,7 @@ namespace VelleVan
 						// Any version difference, including a lower server version, triggers a
 						// fresh download.
 						if(serverVersion!=currentVersion){
-							var client = new HttpClient();
+							using var client = new HttpClient();
         					var htmlString = await(await client.GetAsync(banner.link)).Content.ReadAsStringAsync();
 							
 							await Filewrite.saveDataByKeyTask("banner_html_"+banner.id,htmlString);

@@ -216,7 +216,7 @@ namespace VelleVan
             {
                 if (banner.type == "html")
                 {
-                    var client = new System.Net.Http.HttpClient();
+                    using var client = new System.Net.Http.HttpClient();
                     // The response status is not checked; whatever body comes back is stored as
                     // the banner html.
                     var html = await (await client.GetAsync(banner.link)).Content.ReadAsStringAsync();
