@@ -27,7 +27,7 @@ namespace VelleVan
             "font-family:arial;" +
             "} " +
             "a {" +
-            $"font-size:{(DPI * dpiMultiplier) * 1} " +
+            $"font-size:{(DPI * dpiMultiplier) * 1}; " +
             "font-family:arial;" +
             "} " +
             "div { " +
