@@ -107,10 +107,10 @@ namespace VelleVan
             _ = MainProgram.Profile.Rank;
 
             // The resource name comes from the lowercased house, e.g. "Water" gives
-            // "VelleVan.Images.House.water.png". Badge keeps the water image unless a source is
-            // returned here.
+            // "VelleVan.Images.House.water.png". Badge keeps the water image unless that resource
+            // is embedded.
             ImageSource ims = ImageSource.FromResource("VelleVan.Images.House." + House.ToLower() + ".png", typeof(AccountPageViewModel).GetTypeInfo().Assembly);
-            if (ims != null) {
+            if (typeof(AccountPageViewModel).GetTypeInfo().Assembly.GetManifestResourceInfo("VelleVan.Images.House." + House.ToLower() + ".png") != null) {
                 Badge = ims;
             }
             // Update is not awaited. CpVisible stays false until the stored value has loaded, then
