@@ -115,10 +115,10 @@ namespace VelleVan
                 var _do = true;
 
                 // Adding the User-Agent header throws FormatException when the string is not a
-                // valid header value. The loop repeats until a value is accepted.
+                // valid header value. The loop then repeats with the plain form.
+                var id = UserAgentHelper.GetUserAgent();
                 while (_do)
                 {
-                    var id = UserAgentHelper.GetUserAgent();
                     _do = false;
                     try
                     {
