@@ -657,14 +657,16 @@ namespace VelleVan
             }
         }
 
-        public static async Task GetHomework()
+        public static async Task GetHomework(int i = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return;
+            if (!verify || i <= 0) return;
             try
             {
-                // Only page 1 is fetched and cached here.
+                // Only page 1 is fetched and cached here. A failed fetch gives a Homeworks without
+                // its page number, and the stored list is kept.
                 Homeworks packed = await GetHomeworkByPage(1);
+                if (packed.i != 1) return;
                 Filewrite.saveDataByKey("Homework", JsonConvert.SerializeObject(packed));
 
                 MainProgram.Homeworks = packed;
@@ -673,12 +675,12 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                await GetHomework();
+                await GetHomework(i - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                await GetHomework();
+                await GetHomework(i - 1);
                 return;
             }
             catch (Exception e)
@@ -707,7 +709,7 @@ namespace VelleVan
                 for (int i = 1; i < rows.Count; i++)
                 {
                     var columns = rows[i].SelectNodes("./td");
-                    if (columns.Count < 2) continue;
+                    if (columns.Count < 8) continue;
 
                     // The course name is after the first double &nbsp; in the second cell.
                     var courseData = columns[1].InnerText.Split(new[] { "&nbsp;&nbsp;" }, StringSplitOptions.None);
@@ -1109,8 +1111,9 @@ namespace VelleVan
         /// Marking a homework item as done uses a GET request with the ID from GetHomeworkByPage.
         /// Only the success status is returned.
         /// </summary>
-        public static async Task<bool> CompleteHomework(string ID)
+        public static async Task<bool> CompleteHomework(string ID, int i = 3)
         {
+            if (i <= 0) return false;
             try
             {
                 return (
@@ -1119,11 +1122,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await CompleteHomework(ID);
+                return await CompleteHomework(ID, i - 1);
             }
             catch (TimeoutException)
             {
-                return await CompleteHomework(ID);
+                return await CompleteHomework(ID, i - 1);
             }
             catch (Exception e)
             {

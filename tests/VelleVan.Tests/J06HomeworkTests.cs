@@ -33,5 +33,19 @@ namespace VelleVan.Tests
             Assert.DoesNotContain("Recite the poem", screen);
             Assert.Contains("Exercise 4.2", screen);
         }
+
+        [Fact]
+        public void ARefreshThatCannotReachThePortalKeepsTheList()
+        {
+            var p = TestApp.SignedIn();
+            p.Run("wait 2");
+            TestApp.ServersDown();
+
+            p.Run("pull");
+            p.Run("wait");
+            var screen = p.Run("tab 3");
+            Assert.Contains("Recite the poem", screen);
+            Assert.Contains("Exercise 4.2", screen);
+        }
     }
 }
