@@ -288,13 +288,15 @@ namespace VelleVan
             {
                 GetTimetable(), GetMorningRegistration()
             });
+            // Without a timetable there is nothing to merge into.
+            if (MainProgram.TimetableDay == null) return;
             // This copies only the dictionary. The Day objects and their session lists are shared
             // with TimetableDay, so the inserts below also change TimetableDay.
             MainProgram.ProcessedTimetableDay = new Dictionary<int, Day>(MainProgram.TimetableDay);
             foreach (var item in MainProgram.MorningRegistration)
             {
-                // The registration's day number must be a key of the timetable. A day of -1, or a
-                // missing day, makes the indexer throw.
+                // A registration whose day (e.g. -1) is not in the timetable is left out.
+                if (!MainProgram.ProcessedTimetableDay.ContainsKey(item.Key)) continue;
                 List<Session> subjs = MainProgram.ProcessedTimetableDay[item.Key].allSession;
                 int size = 0;
                 // The registration is placed before the first session that starts strictly later
@@ -384,10 +386,10 @@ namespace VelleVan
                                     ones.endTime = time.Item2;
                                     bool activeFlag = true;
                                     var actives = docString.DocumentNode.SelectNodes("./div")[0];
-                                    // The regular slot counts as filled only when its div has at
-                                    // least two child nodes. Otherwise activeFlag stays true, and
-                                    // the alternative becomes the active session.
-                                    if (actives.ChildNodes.Count >= 2)
+                                    // The regular slot counts as filled only when its div has the
+                                    // four child nodes read below. Otherwise activeFlag stays true,
+                                    // and the alternative becomes the active session.
+                                    if (actives.ChildNodes.Count >= 4)
                                     {
                                         ones.Name = actives.ChildNodes[0].InnerText;
                                         var teacherData = actives.ChildNodes[2].InnerText;
@@ -415,7 +417,7 @@ namespace VelleVan
                                     }
                                     var alters = new Session() { day = j, startTime = time.Item1, endTime = time.Item2 };
                                     var alter = docString.DocumentNode.SelectNodes("./div")[1];
-                                    if (alter.ChildNodes.Count >= 2)
+                                    if (alter.ChildNodes.Count >= 4)
                                     {
                                         alters.Name = alter.ChildNodes[0].InnerText;
                                         var teacherData = alter.ChildNodes[2].InnerText;
