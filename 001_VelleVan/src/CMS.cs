@@ -803,15 +803,16 @@ namespace VelleVan
                     {
                         // Approved entries are always dropped from the result.
                         needed = needed.Where(x => x.type != AttendanceType.Approved).ToList();
-                        // Neighbouring entries with the same font text are collapsed. After a
-                        // removal, i still moves on, so a run of three identical texts leaves two.
-                        for (int i = 0; i < needed.Count - 1; i++)
+                        // Neighbouring entries with the same font text are collapsed. The index
+                        // advances only when nothing was removed, so a run of any length leaves one.
+                        for (int i = 0; i < needed.Count - 1;)
                         {
                             if (needed[i].Item1.SelectSingleNode(".//font").InnerText ==
                                 needed[i + 1].Item1.SelectSingleNode(".//font").InnerText)
                             {
                                 needed.RemoveAt(i + 1);
                             }
+                            else i++;
                         }
 
                         // The index advances only when nothing was removed, so consecutive empty
@@ -1210,7 +1211,7 @@ namespace VelleVan
                     {
                         if (node.HasChildNodes)
                         {
-                            if (node.ChildNodes.Count >= 5)
+                            if (node.ChildNodes.Count >= 6)
                             {
                                 Notice notice = new Notice();
                                 // The first character of the title text is dropped.
@@ -1258,7 +1259,7 @@ namespace VelleVan
                 var result = new List<Activity>();
                 foreach (var row in rows)
                 {
-                    if (row.ChildNodes.Count >= 17)
+                    if (row.ChildNodes.Count >= 18)
                     {
                         Activity activity = new Activity();
                         activity.Date = ProcessImproperString(row.ChildNodes[3].InnerText);
@@ -1313,7 +1314,7 @@ namespace VelleVan
                         Report one = new Report();
                         foreach (var node in data)
                         {
-                            if (node.ChildNodes.Count >= 4)
+                            if (node.ChildNodes.Count >= 6)
                             {
                                 //Exam type
                                 one.Title = ProcessImproperString(node.ChildNodes[3].InnerText);
@@ -1621,9 +1622,8 @@ namespace VelleVan
                 {
                     ECA eca = new ECA();
                     var cells = row.SelectNodes("./td");
-                    // Rows with fewer than three cells are skipped, but cell 3 is still read. A
-                    // row of exactly three cells throws and ends the parse with null.
-                    if (cells != null && cells.Count >= 3)
+                    // Rows with fewer than four cells are skipped, as cell 3 is read.
+                    if (cells != null && cells.Count >= 4)
                     {
                         eca.day = ProcessImproperString(cells[1].InnerText);
                         eca.name = ProcessImproperString(cells[2].InnerText);
@@ -1683,12 +1683,12 @@ namespace VelleVan
                 var result = new List<Leave>();
                 var rows = doc.DocumentNode.SelectNodes("//tr");
                 // The first row of the whole page is the header. Rows with fewer than eight cells
-                // would throw at data[7].
+                // are skipped, as data[7] is read.
                 rows.RemoveAt(0); //Index row
                 foreach (var row in rows)
                 {
                     var data = row.SelectNodes("./td");
-                    if (data.Count >= 7)
+                    if (data.Count >= 8)
                     {
                         Leave leave = new Leave();
                         leave.fromdate = ProcessImproperString(data[2].InnerText);
