@@ -234,10 +234,10 @@ namespace VelleVan
         /// <summary>
         /// 获取课表
         /// </summary>
-        public static async Task GetTimetable()
+        public static async Task GetTimetable(int i = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return;
+            if (!verify || i <= 0) return;
             try
             {
                 Dictionary<string, string> values = new Dictionary<string, string>
@@ -258,12 +258,12 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                await GetTimetable();
+                await GetTimetable(i - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                await GetTimetable();
+                await GetTimetable(i - 1);
                 return;
             }
             catch (Exception e)
@@ -751,10 +751,10 @@ namespace VelleVan
             }
         }
 
-        public static async Task<List<AttendanceRecord>> GetAttendance()
+        public static async Task<List<AttendanceRecord>> GetAttendance(int tries = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return new List<AttendanceRecord>();
+            if (!verify || tries <= 0) return new List<AttendanceRecord>();
             try
             {
                 var questef = site + "/user/" + userID + "/attendance/";
@@ -843,11 +843,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetAttendance();
+                return await GetAttendance(tries - 1);
             }
             catch (TimeoutException)
             {
-                return await GetAttendance();
+                return await GetAttendance(tries - 1);
             }
             catch (Exception e)
             {
@@ -856,11 +856,11 @@ namespace VelleVan
             }
         }
 
-        public static async Task<List<VelleVan.Models.Exam>> GetExamTimetable()
+        public static async Task<List<VelleVan.Models.Exam>> GetExamTimetable(int i = 3)
         {
             List<VelleVan.Models.Exam> examTimetable = new List<VelleVan.Models.Exam>();
             var verify = await VerifyLoginState();
-            if (!verify) return examTimetable;
+            if (!verify || i <= 0) return examTimetable;
 
             try
             {
@@ -891,11 +891,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetExamTimetable();
+                return await GetExamTimetable(i - 1);
             }
             catch (TimeoutException)
             {
-                return await GetExamTimetable();
+                return await GetExamTimetable(i - 1);
             }
             catch (Exception e)
             {
@@ -907,13 +907,13 @@ namespace VelleVan
         /// <summary>
         /// 获取最基本的个人信息: 姓名，学号，班级，班级排名
         /// </summary>
-        public static async Task GetProfile()
+        public static async Task GetProfile(int i = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return;
+            if (!verify || i <= 0) return;
 
-            // The profile is assigned and cached even after a parse error, so fields not reached
-            // keep their defaults.
+            // The profile is assigned and cached only when the page was parsed; after an error the
+            // stored profile is kept.
             VelleVan.Models.Profile profile = new VelleVan.Models.Profile();
             try
             {
@@ -940,17 +940,18 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                await GetProfile();
+                await GetProfile(i - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                await GetProfile();
+                await GetProfile(i - 1);
                 return;
             }
             catch (Exception e)
             {
                 VelleVan.Diagnostics.ReportError(e);
+                return;
             }
             MainProgram.Profile = profile;
             MainProgram.NotifyProfileRefresh();
@@ -959,9 +960,10 @@ namespace VelleVan
             Filewrite.saveDataByKey("House", profile.House);
         }
 
-        public static async Task<List<Bulletin>> GetDailyBulletin()
+        public static async Task<List<Bulletin>> GetDailyBulletin(int i = 3)
         {
             var bulletins = new List<Bulletin>();
+            if (i <= 0) return bulletins;
             try
             {
                 var values = new Dictionary<string, string>
@@ -1018,11 +1020,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetDailyBulletin();
+                return await GetDailyBulletin(i - 1);
             }
             catch (TimeoutException)
             {
-                return await GetDailyBulletin();
+                return await GetDailyBulletin(i - 1);
             }
 
             catch (Exception e)
@@ -1191,8 +1193,7 @@ namespace VelleVan
 
         public static async Task<List<Notice>> GetNotice(int i = 3)
         {
-            // i is the retry budget. A timeout retries with i - 1, while cancellation starts again
-            // with the default of 3.
+            // i is the retry budget. A timeout or a cancellation retries with i - 1.
             if (!await VerifyLoginState() || i <= 0) return new List<Notice>();
             try
             {
@@ -1228,7 +1229,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetNotice();
+                return await GetNotice(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1277,7 +1278,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetActivity();
+                return await GetActivity(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1331,7 +1332,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetReportList(3);
+                return await GetReportList(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1424,7 +1425,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetReport(href);
+                return await GetReport(href, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1494,7 +1495,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetCalendar(date);
+                return await GetCalendar(date, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1521,7 +1522,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetBulletinContent(href);
+                return await GetBulletinContent(href, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1546,7 +1547,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetNoticeContent(href);
+                return await GetNoticeContent(href, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1561,8 +1562,8 @@ namespace VelleVan
 
         public static async Task<ProfileInfo> GetUserInfo(int i = 3)
         {
-            // Both cancellation and timeout use up the retry budget here, so this method stops
-            // after three failures.
+            // Both cancellation and timeout use up the retry budget, so this method stops after
+            // three failures.
             if (!await VerifyLoginState() || i <= 0) return null;
             try
             {
@@ -1659,7 +1660,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetECAAttendance();
+                return await GetECAAttendance(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1703,7 +1704,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetLeave();
+                return await GetLeave(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1776,7 +1777,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetGlobalCitizenship();
+                return await GetGlobalCitizenship(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1831,11 +1832,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetCourseInfo();
+                return await GetCourseInfo(i - 1);
             }
             catch (TimeoutException)
             {
-                return await GetCourseInfo();
+                return await GetCourseInfo(i - 1);
             }
             catch (Exception e)
             {
