@@ -25,9 +25,9 @@ namespace VelleVan.Models
             get
             {
                 var piece = Date;
-                // Text under two characters or that fails to parse falls back to ten years before
-                // today, which sorts it before real dates.
-                if (piece.Length >= 2 && DateTime.TryParse(piece, out DateTime result))
+                // No text, text under two characters or text that fails to parse falls back to ten
+                // years before today, which sorts it before real dates.
+                if (piece != null && piece.Length >= 2 && DateTime.TryParse(piece, out DateTime result))
                     return result;
                 else
                     return DateTime.Today.AddYears(-10);
