@@ -102,9 +102,9 @@ namespace VelleVan.Models
         public string daysRemainingFrom(DateTime fromDate)
         {
             DateTime from = parsedDatetime;
-            // Checks the year against DateTime.Now, not fromDate; an exam in an earlier year,
-            // including the ten-years-back fallback, gives "No date".
-            if (from.Year - DateTime.Now.Year >= 0)
+            // Only a date that did not parse (the ten-years-back fallback of parsedDatetime) gives
+            // "No date"; an exam in an earlier year still counts its days.
+            if (from != DateTime.Today.AddYears(-10))
             {
                 DateTime current = fromDate;
                 // Whole days are counted between calendar dates, so 23:00 today to 01:00 tomorrow
