@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
@@ -55,7 +56,7 @@ namespace VelleVan.Models
                 }
 
                 double q;
-                Regex rgx = new Regex("[^\\d]");
+                Regex rgx = new Regex("[^\\d.]");
                 string scoreNumber = "";
                 bool scoreAppend = false;
 
@@ -75,13 +76,14 @@ namespace VelleVan.Models
                     }
                 }
 
-                // Strips every non-digit from max, including any decimal point, so "20.5" becomes
-                // "205".
+                // Strips every character of max but digits and the decimal point, so "20.5 pts"
+                // becomes "20.5".
                 string maxtext = rgx.Replace(max, "");
 
                 // The ring is only shown when both numbers parse; the parsed values themselves are
-                // discarded.
-                return Double.TryParse(scoreNumber, out q) && Double.TryParse(maxtext, out q);
+                // discarded. Both are read with a decimal point whatever the device's culture.
+                return Double.TryParse(scoreNumber, NumberStyles.Float, CultureInfo.InvariantCulture, out q)
+                    && Double.TryParse(maxtext, NumberStyles.Float, CultureInfo.InvariantCulture, out q);
             }
             set { }
         }
@@ -98,7 +100,7 @@ namespace VelleVan.Models
                     return -1;
                 }
 
-                Regex rgx = new Regex("[^\\d]");
+                Regex rgx = new Regex("[^\\d.]");
                 string scoreNumber = "";
                 bool scoreAppend = false;
 
@@ -118,8 +120,8 @@ namespace VelleVan.Models
 
                 string maxtext = rgx.Replace(max, "");
 
-                var scorevalue = double.Parse(scoreNumber.ToString());
-                var maxscorevalue = double.Parse(maxtext);
+                var scorevalue = double.Parse(scoreNumber.ToString(), CultureInfo.InvariantCulture);
+                var maxscorevalue = double.Parse(maxtext, CultureInfo.InvariantCulture);
 
                 // Capped at 1, e.g. 22 out of 20 gives 1. A max of 0 with a score of 0 divides 0
                 // by 0 and gives NaN.
