@@ -115,10 +115,10 @@ namespace VelleVan
                 var _do = true;
 
                 // Adding the User-Agent header throws FormatException when the string is not a
-                // valid header value. The loop repeats until a value is accepted.
+                // valid header value. The loop then repeats with the plain form.
+                var id = UserAgentHelper.GetUserAgent();
                 while (_do)
                 {
-                    var id = UserAgentHelper.GetUserAgent();
                     _do = false;
                     try
                     {
@@ -234,10 +234,10 @@ namespace VelleVan
         /// <summary>
         /// 获取课表
         /// </summary>
-        public static async Task GetTimetable()
+        public static async Task GetTimetable(int i = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return;
+            if (!verify || i <= 0) return;
             try
             {
                 Dictionary<string, string> values = new Dictionary<string, string>
@@ -258,12 +258,12 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                await GetTimetable();
+                await GetTimetable(i - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                await GetTimetable();
+                await GetTimetable(i - 1);
                 return;
             }
             catch (Exception e)
@@ -288,13 +288,15 @@ namespace VelleVan
             {
                 GetTimetable(), GetMorningRegistration()
             });
+            // Without a timetable there is nothing to merge into.
+            if (MainProgram.TimetableDay == null) return;
             // This copies only the dictionary. The Day objects and their session lists are shared
             // with TimetableDay, so the inserts below also change TimetableDay.
             MainProgram.ProcessedTimetableDay = new Dictionary<int, Day>(MainProgram.TimetableDay);
             foreach (var item in MainProgram.MorningRegistration)
             {
-                // The registration's day number must be a key of the timetable. A day of -1, or a
-                // missing day, makes the indexer throw.
+                // A registration whose day (e.g. -1) is not in the timetable is left out.
+                if (!MainProgram.ProcessedTimetableDay.ContainsKey(item.Key)) continue;
                 List<Session> subjs = MainProgram.ProcessedTimetableDay[item.Key].allSession;
                 int size = 0;
                 // The registration is placed before the first session that starts strictly later
@@ -384,10 +386,10 @@ namespace VelleVan
                                     ones.endTime = time.Item2;
                                     bool activeFlag = true;
                                     var actives = docString.DocumentNode.SelectNodes("./div")[0];
-                                    // The regular slot counts as filled only when its div has at
-                                    // least two child nodes. Otherwise activeFlag stays true, and
-                                    // the alternative becomes the active session.
-                                    if (actives.ChildNodes.Count >= 2)
+                                    // The regular slot counts as filled only when its div has the
+                                    // four child nodes read below. Otherwise activeFlag stays true,
+                                    // and the alternative becomes the active session.
+                                    if (actives.ChildNodes.Count >= 4)
                                     {
                                         ones.Name = actives.ChildNodes[0].InnerText;
                                         var teacherData = actives.ChildNodes[2].InnerText;
@@ -415,7 +417,7 @@ namespace VelleVan
                                     }
                                     var alters = new Session() { day = j, startTime = time.Item1, endTime = time.Item2 };
                                     var alter = docString.DocumentNode.SelectNodes("./div")[1];
-                                    if (alter.ChildNodes.Count >= 2)
+                                    if (alter.ChildNodes.Count >= 4)
                                     {
                                         alters.Name = alter.ChildNodes[0].InnerText;
                                         var teacherData = alter.ChildNodes[2].InnerText;
@@ -657,14 +659,16 @@ namespace VelleVan
             }
         }
 
-        public static async Task GetHomework()
+        public static async Task GetHomework(int i = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return;
+            if (!verify || i <= 0) return;
             try
             {
-                // Only page 1 is fetched and cached here.
+                // Only page 1 is fetched and cached here. A failed fetch gives a Homeworks without
+                // its page number, and the stored list is kept.
                 Homeworks packed = await GetHomeworkByPage(1);
+                if (packed.i != 1) return;
                 Filewrite.saveDataByKey("Homework", JsonConvert.SerializeObject(packed));
 
                 MainProgram.Homeworks = packed;
@@ -673,12 +677,12 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                await GetHomework();
+                await GetHomework(i - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                await GetHomework();
+                await GetHomework(i - 1);
                 return;
             }
             catch (Exception e)
@@ -707,7 +711,7 @@ namespace VelleVan
                 for (int i = 1; i < rows.Count; i++)
                 {
                     var columns = rows[i].SelectNodes("./td");
-                    if (columns.Count < 2) continue;
+                    if (columns.Count < 8) continue;
 
                     // The course name is after the first double &nbsp; in the second cell.
                     var courseData = columns[1].InnerText.Split(new[] { "&nbsp;&nbsp;" }, StringSplitOptions.None);
@@ -747,10 +751,10 @@ namespace VelleVan
             }
         }
 
-        public static async Task<List<AttendanceRecord>> GetAttendance()
+        public static async Task<List<AttendanceRecord>> GetAttendance(int tries = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return new List<AttendanceRecord>();
+            if (!verify || tries <= 0) return new List<AttendanceRecord>();
             try
             {
                 var questef = site + "/user/" + userID + "/attendance/";
@@ -799,15 +803,16 @@ namespace VelleVan
                     {
                         // Approved entries are always dropped from the result.
                         needed = needed.Where(x => x.type != AttendanceType.Approved).ToList();
-                        // Neighbouring entries with the same font text are collapsed. After a
-                        // removal, i still moves on, so a run of three identical texts leaves two.
-                        for (int i = 0; i < needed.Count - 1; i++)
+                        // Neighbouring entries with the same font text are collapsed. The index
+                        // advances only when nothing was removed, so a run of any length leaves one.
+                        for (int i = 0; i < needed.Count - 1;)
                         {
                             if (needed[i].Item1.SelectSingleNode(".//font").InnerText ==
                                 needed[i + 1].Item1.SelectSingleNode(".//font").InnerText)
                             {
                                 needed.RemoveAt(i + 1);
                             }
+                            else i++;
                         }
 
                         // The index advances only when nothing was removed, so consecutive empty
@@ -838,11 +843,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetAttendance();
+                return await GetAttendance(tries - 1);
             }
             catch (TimeoutException)
             {
-                return await GetAttendance();
+                return await GetAttendance(tries - 1);
             }
             catch (Exception e)
             {
@@ -851,11 +856,11 @@ namespace VelleVan
             }
         }
 
-        public static async Task<List<VelleVan.Models.Exam>> GetExamTimetable()
+        public static async Task<List<VelleVan.Models.Exam>> GetExamTimetable(int i = 3)
         {
             List<VelleVan.Models.Exam> examTimetable = new List<VelleVan.Models.Exam>();
             var verify = await VerifyLoginState();
-            if (!verify) return examTimetable;
+            if (!verify || i <= 0) return examTimetable;
 
             try
             {
@@ -886,11 +891,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetExamTimetable();
+                return await GetExamTimetable(i - 1);
             }
             catch (TimeoutException)
             {
-                return await GetExamTimetable();
+                return await GetExamTimetable(i - 1);
             }
             catch (Exception e)
             {
@@ -902,13 +907,13 @@ namespace VelleVan
         /// <summary>
         /// 获取最基本的个人信息: 姓名，学号，班级，班级排名
         /// </summary>
-        public static async Task GetProfile()
+        public static async Task GetProfile(int i = 3)
         {
             var verify = await VerifyLoginState();
-            if (!verify) return;
+            if (!verify || i <= 0) return;
 
-            // The profile is assigned and cached even after a parse error, so fields not reached
-            // keep their defaults.
+            // The profile is assigned and cached only when the page was parsed; after an error the
+            // stored profile is kept.
             VelleVan.Models.Profile profile = new VelleVan.Models.Profile();
             try
             {
@@ -935,17 +940,18 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                await GetProfile();
+                await GetProfile(i - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                await GetProfile();
+                await GetProfile(i - 1);
                 return;
             }
             catch (Exception e)
             {
                 VelleVan.Diagnostics.ReportError(e);
+                return;
             }
             MainProgram.Profile = profile;
             MainProgram.NotifyProfileRefresh();
@@ -954,9 +960,10 @@ namespace VelleVan
             Filewrite.saveDataByKey("House", profile.House);
         }
 
-        public static async Task<List<Bulletin>> GetDailyBulletin()
+        public static async Task<List<Bulletin>> GetDailyBulletin(int i = 3)
         {
             var bulletins = new List<Bulletin>();
+            if (i <= 0) return bulletins;
             try
             {
                 var values = new Dictionary<string, string>
@@ -1013,11 +1020,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetDailyBulletin();
+                return await GetDailyBulletin(i - 1);
             }
             catch (TimeoutException)
             {
-                return await GetDailyBulletin();
+                return await GetDailyBulletin(i - 1);
             }
 
             catch (Exception e)
@@ -1109,8 +1116,9 @@ namespace VelleVan
         /// Marking a homework item as done uses a GET request with the ID from GetHomeworkByPage.
         /// Only the success status is returned.
         /// </summary>
-        public static async Task<bool> CompleteHomework(string ID)
+        public static async Task<bool> CompleteHomework(string ID, int i = 3)
         {
+            if (i <= 0) return false;
             try
             {
                 return (
@@ -1119,11 +1127,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await CompleteHomework(ID);
+                return await CompleteHomework(ID, i - 1);
             }
             catch (TimeoutException)
             {
-                return await CompleteHomework(ID);
+                return await CompleteHomework(ID, i - 1);
             }
             catch (Exception e)
             {
@@ -1185,8 +1193,7 @@ namespace VelleVan
 
         public static async Task<List<Notice>> GetNotice(int i = 3)
         {
-            // i is the retry budget. A timeout retries with i - 1, while cancellation starts again
-            // with the default of 3.
+            // i is the retry budget. A timeout or a cancellation retries with i - 1.
             if (!await VerifyLoginState() || i <= 0) return new List<Notice>();
             try
             {
@@ -1205,7 +1212,7 @@ namespace VelleVan
                     {
                         if (node.HasChildNodes)
                         {
-                            if (node.ChildNodes.Count >= 5)
+                            if (node.ChildNodes.Count >= 6)
                             {
                                 Notice notice = new Notice();
                                 // The first character of the title text is dropped.
@@ -1222,7 +1229,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetNotice();
+                return await GetNotice(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1253,7 +1260,7 @@ namespace VelleVan
                 var result = new List<Activity>();
                 foreach (var row in rows)
                 {
-                    if (row.ChildNodes.Count >= 17)
+                    if (row.ChildNodes.Count >= 18)
                     {
                         Activity activity = new Activity();
                         activity.Date = ProcessImproperString(row.ChildNodes[3].InnerText);
@@ -1271,7 +1278,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetActivity();
+                return await GetActivity(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1308,7 +1315,7 @@ namespace VelleVan
                         Report one = new Report();
                         foreach (var node in data)
                         {
-                            if (node.ChildNodes.Count >= 4)
+                            if (node.ChildNodes.Count >= 6)
                             {
                                 //Exam type
                                 one.Title = ProcessImproperString(node.ChildNodes[3].InnerText);
@@ -1325,7 +1332,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetReportList(3);
+                return await GetReportList(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1418,7 +1425,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetReport(href);
+                return await GetReport(href, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1488,7 +1495,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetCalendar(date);
+                return await GetCalendar(date, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1515,7 +1522,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetBulletinContent(href);
+                return await GetBulletinContent(href, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1540,7 +1547,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetNoticeContent(href);
+                return await GetNoticeContent(href, i - 1);
             }
             catch (TimeoutException)
             {
@@ -1555,8 +1562,8 @@ namespace VelleVan
 
         public static async Task<ProfileInfo> GetUserInfo(int i = 3)
         {
-            // Both cancellation and timeout use up the retry budget here, so this method stops
-            // after three failures.
+            // Both cancellation and timeout use up the retry budget, so this method stops after
+            // three failures.
             if (!await VerifyLoginState() || i <= 0) return null;
             try
             {
@@ -1616,9 +1623,8 @@ namespace VelleVan
                 {
                     ECA eca = new ECA();
                     var cells = row.SelectNodes("./td");
-                    // Rows with fewer than three cells are skipped, but cell 3 is still read. A
-                    // row of exactly three cells throws and ends the parse with null.
-                    if (cells != null && cells.Count >= 3)
+                    // Rows with fewer than four cells are skipped, as cell 3 is read.
+                    if (cells != null && cells.Count >= 4)
                     {
                         eca.day = ProcessImproperString(cells[1].InnerText);
                         eca.name = ProcessImproperString(cells[2].InnerText);
@@ -1654,7 +1660,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetECAAttendance();
+                return await GetECAAttendance(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1678,12 +1684,12 @@ namespace VelleVan
                 var result = new List<Leave>();
                 var rows = doc.DocumentNode.SelectNodes("//tr");
                 // The first row of the whole page is the header. Rows with fewer than eight cells
-                // would throw at data[7].
+                // are skipped, as data[7] is read.
                 rows.RemoveAt(0); //Index row
                 foreach (var row in rows)
                 {
                     var data = row.SelectNodes("./td");
-                    if (data.Count >= 7)
+                    if (data.Count >= 8)
                     {
                         Leave leave = new Leave();
                         leave.fromdate = ProcessImproperString(data[2].InnerText);
@@ -1698,7 +1704,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetLeave();
+                return await GetLeave(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1771,7 +1777,7 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetGlobalCitizenship();
+                return await GetGlobalCitizenship(i - 1);
             }
             catch (TimeoutException)
             {
@@ -1826,11 +1832,11 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                return await GetCourseInfo();
+                return await GetCourseInfo(i - 1);
             }
             catch (TimeoutException)
             {
-                return await GetCourseInfo();
+                return await GetCourseInfo(i - 1);
             }
             catch (Exception e)
             {

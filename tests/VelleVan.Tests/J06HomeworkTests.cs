@@ -52,5 +52,19 @@ namespace VelleVan.Tests
             Assert.Equal(8, added);
             Assert.Equal(0, offUi);
         }
+
+        [Fact]
+        public void ARefreshThatCannotReachThePortalKeepsTheList()
+        {
+            var p = TestApp.SignedIn();
+            p.Run("wait 2");
+            TestApp.ServersDown();
+
+            p.Run("pull");
+            p.Run("wait");
+            var screen = p.Run("tab 3");
+            Assert.Contains("Recite the poem", screen);
+            Assert.Contains("Exercise 4.2", screen);
+        }
     }
 }
