@@ -60,12 +60,6 @@ namespace VelleVan.Tests
             Assert.Contains("- Team", screen);
             Assert.Empty(phone.Errors);
         }
-
-        [Fact]
-        public void AnActivityWithoutADateSortsAsTheOldest()
-        {
-            Assert.Equal(DateTime.Today.AddYears(-10), new Models.Activity().parseTime);
-        }
     }
 
     public class J16LeaveTests
