@@ -388,8 +388,9 @@ namespace VelleVan
             }
         }
 
-        static async Task UpdateCMSCoreData()
+        static async Task UpdateCMSCoreData(int i = 3)
         {
+            if (i <= 0) return;
             try
             {
                 Stopwatch sw = Stopwatch.StartNew();
@@ -399,14 +400,12 @@ namespace VelleVan
             }
             catch(TaskCanceledException ex)
             {
-                // A cancelled request retries the whole fetch, with no limit on the number of
-                // attempts.
-                await UpdateCMSCoreData();
+                // A cancelled request retries the whole fetch, three attempts in all.
+                await UpdateCMSCoreData(i - 1);
             }
             catch(Exception ex)
             {
-                // Any other failure logs the user out.
-                Logout();
+                // Any other failure is reported; the user stays signed in with the cached data.
                 Diagnostics.ReportError(ex, null);
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using VelleVan.Servers;
 using Xunit;
 
 namespace VelleVan.Tests
@@ -48,6 +49,26 @@ namespace VelleVan.Tests
             Assert.Contains("CMS Updated", screen);
             Assert.DoesNotContain("(refreshing...)", screen);
             Assert.Empty(p.Errors);
+        }
+
+        [Fact]
+        public void PullWhileThePortalRestartsKeepsTheStudentSignedIn()
+        {
+            var p = TestApp.SignedIn();
+            // The portal restarts and forgets its sessions; the password is still right.
+            TestApp.ServersDown();
+            var portal = ServerHost.StartAsync(Environment.GetEnvironmentVariable("VELLEVAN_SITE")).GetAwaiter().GetResult();
+            try
+            {
+                p.Run("pull");
+                var screen = p.Run("wait");
+                Assert.DoesNotContain("== Login ==", screen);
+                Assert.Contains("== Home ==", screen);
+            }
+            finally
+            {
+                portal.StopAsync().GetAwaiter().GetResult();
+            }
         }
     }
 }
