@@ -127,11 +127,14 @@ namespace VelleVan
             }
             else if(!isOffline) 
             {
-                if (await ReconfirmLogin())
+                string check = await CMS.Login(await Filewrite.loadDataByKey("Username", ""), await Filewrite.loadDataByKey("Password", ""));
+                if (check.StartsWith("100"))
                 {
                     await RefreshGlobalData();
                 }
-                else
+                // "800" and "900" are a connection that timed out or failed: the student stays
+                // signed in with the cached data.
+                else if (!check.StartsWith("800") && !check.StartsWith("900"))
                 {
                     Logout();
                 }

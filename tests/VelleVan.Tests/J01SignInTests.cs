@@ -63,5 +63,15 @@ namespace VelleVan.Tests
             J01SignInTests.SignIn(TestApp.Start(), "s12345", "apple123", false);
             Assert.Contains("== Login ==", TestApp.Restart().Screen());
         }
+
+        [Fact]
+        public void StartWithoutNetworkKeepsTheStudentSignedInWithCachedData()
+        {
+            TestApp.SignedIn();
+            TestApp.ServersDown();
+            var screen = TestApp.Restart().Run("wait");
+            Assert.DoesNotContain("== Login ==", screen);
+            Assert.Contains("Amy Chen", screen);
+        }
     }
 }
