@@ -547,7 +547,8 @@ namespace VelleVan
             Dictionary<DateTime, Test> pairs = new Dictionary<DateTime, Test>();
             foreach (var subject in Assessments)
             {
-                // Only each subject's first test is considered; a subject with no tests throws.
+                // Only each subject's first test is considered; a subject with no tests is skipped.
+                if (subject.tests.Count == 0) continue;
                 Test tmp = subject.tests[0];
                 tmp.subject = subject.subjectName;
                 tmp.className = subject.className;

@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace VelleVan.Tests
@@ -20,6 +21,23 @@ namespace VelleVan.Tests
             // Score percentages, oldest first.
             Assert.Contains("LineChart: 95 85 73.3", screen);
             Assert.Contains("BarChart: 95 85 73.3", screen);
+        }
+
+        [Fact]
+        public void SubjectWithoutTestsLeavesTheLatestAssessmentOnHome()
+        {
+            TestApp.SignedIn();
+            // The portal listed a subject that has no tests yet, as the cache keeps it; then the
+            // app starts without network, on its cache.
+            var subjects = JArray.Parse(Filewrite.loadDataByKey("Assessment").GetAwaiter().GetResult());
+            subjects.Add(new JObject { ["subjectName"] = "Art", ["className"] = "10.E.ART1", ["tests"] = new JArray() });
+            Filewrite.saveDataByKeyTask("Assessment", subjects.ToString()).GetAwaiter().GetResult();
+
+            TestApp.ServersDown();
+            var p = TestApp.Restart();
+            Assert.Contains("Forces and motion", p.Run("wait"));
+            Assert.Contains("(tap) Physics", p.Run("tab 4"));
+            Assert.Empty(p.Errors);
         }
 
         [Fact]
