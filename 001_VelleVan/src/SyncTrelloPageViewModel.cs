@@ -104,9 +104,11 @@ namespace VelleVan
 
         public void SetSync()
         {
-            // Needs a board picked first: currentBoardID and ilists are only set in
-            // OnPickerChangeValue.
-            var lid = ilists[page.GetListPickerValue()].Id;
+            // Needs a board and a list picked first: currentBoardID and ilists are only set in
+            // OnPickerChangeValue, and until then the tap does nothing.
+            int index = page.GetListPickerValue();
+            if (index < 0 || index >= ilists.Count) return;
+            var lid = ilists[index].Id;
             Filewrite.saveDataByKey("TrelloSyncBoard", currentBoardID);
             Filewrite.saveDataByKey("TrelloSyncList", lid);
             page.DisplayAlert("Success", "Set homework position for trello.", "Ok");

@@ -118,6 +118,7 @@ namespace VelleVan
 
                     // Items are queued in one transaction and sent together by CommitAsync.
                     var transaction = todoistClient.CreateTransaction();
+                    List<Homework> queued = new List<Homework>();
 
                     List<Homework> homeworks = MainProgram.Homeworks.homeworks;
                     for (int i = 0; i < homeworks.Count; i += 1)
@@ -128,51 +129,60 @@ namespace VelleVan
                             var item = new Item(homework.course + " - " + homework.desc, projectID);
                             item.DueDate = new DueDate(homework.parsedDatetime, true, null);
                             await transaction.Items.AddAsync(item);
-                            // Marking the homework as sent stops later runs from adding it again.
-                            Filewrite.saveDataByKey("todoist" + homework.homeworkID, "SYNCED");
+                            queued.Add(homework);
                         }
                     }
                     await transaction.CommitAsync();
+                    // Marking the homework as sent once the commit succeeded stops later runs from
+                    // adding it again; a failed commit leaves it to the next run.
+                    foreach (Homework homework in queued)
+                    {
+                        Filewrite.saveDataByKey("todoist" + homework.homeworkID, "SYNCED");
+                    }
                 }
             }
             catch (Exception ex) { Diagnostics.ReportError(ex, null); }
 
             /// Trello
             /// 
-            if (await TrelloConnected())
+            try
             {
-                string boardID = await Filewrite.loadDataByKey("TrelloSyncBoard", "null");
-                string listID = await Filewrite.loadDataByKey("TrelloSyncList", "null");
-
-                // The default "null" string means no board or list has been chosen, so Trello is
-                // skipped.
-                if(boardID != "null" && listID != "null")
+                if (await TrelloConnected())
                 {
-                    var factory = new TrelloFactory();
-                    var list = factory.List(listID);
+                    string boardID = await Filewrite.loadDataByKey("TrelloSyncBoard", "null");
+                    string listID = await Filewrite.loadDataByKey("TrelloSyncList", "null");
 
-                    List<Homework> homeworks = MainProgram.Homeworks.homeworks;
-                    for (int i = 0; i < homeworks.Count; i += 1)
+                    // The default "null" string means no board or list has been chosen, so Trello is
+                    // skipped.
+                    if(boardID != "null" && listID != "null")
                     {
-                        Homework homework = homeworks[i];
+                        var factory = new TrelloFactory();
+                        var list = factory.List(listID);
 
-                        // Trello uses its own "trello" key prefix, so sending to one service does
-                        // not stop sending to the other.
-                        if (forgetPast || (await Filewrite.loadDataByKey("trello" + homework.homeworkID, "NULL") == "NULL"))
+                        List<Homework> homeworks = MainProgram.Homeworks.homeworks;
+                        for (int i = 0; i < homeworks.Count; i += 1)
                         {
-                            var card = await list.Cards.Add(homework.course);
-                            // The card is due one day after parsedDatetime. For example, work due
-                            // on the 3rd gets a card due on the 4th.
-                            card.DueDate = homework.parsedDatetime.AddDays(1);
-                            card.Description = homework.desc;
-                            await card.Refresh();
-                            Filewrite.saveDataByKey("trello" + homework.homeworkID, "SYNCED");
+                            Homework homework = homeworks[i];
+
+                            // Trello uses its own "trello" key prefix, so sending to one service does
+                            // not stop sending to the other.
+                            if (forgetPast || (await Filewrite.loadDataByKey("trello" + homework.homeworkID, "NULL") == "NULL"))
+                            {
+                                var card = await list.Cards.Add(homework.course);
+                                // The card is due one day after parsedDatetime. For example, work due
+                                // on the 3rd gets a card due on the 4th.
+                                card.DueDate = homework.parsedDatetime.AddDays(1);
+                                card.Description = homework.desc;
+                                await card.Refresh();
+                                Filewrite.saveDataByKey("trello" + homework.homeworkID, "SYNCED");
+                            }
                         }
                     }
-                }
 
-                
+                    
+                }
             }
+            catch (Exception ex) { Diagnostics.ReportError(ex, null); }
             
             isSyncing = false;
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace VelleVan.Tests
@@ -26,8 +27,8 @@ namespace VelleVan.Tests
         static JsonElement[] TrelloCards() => Read("trello-" + TrelloToken + ".json",
             r => r.GetProperty("boards")[0].GetProperty("lists")[0].GetProperty("cards").EnumerateArray().ToArray());
 
-        [Fact]
-        public void HomeworkGoesOnceToTodoistAndTrelloAndBothStayConnected()
+        /// <summary>Signs in, connects Todoist (after a wrong password) and Trello; ends on the Trello page.</summary>
+        static Device.Phone Connected()
         {
             var p = TestApp.SignedIn();
             OpenSync(p);
@@ -44,13 +45,27 @@ namespace VelleVan.Tests
             p.Tap("(Frame)", 0);
             p.Tap("Authorize");
             p.Run("go " + TestApp.Number(p.Screen(), "WebView") + " https://go.example/e#token=" + TrelloToken);
-            p.Run("pick " + TestApp.Number(p.Run("wait"), "School | 1 Personal") + " 0");
-            p.Run("pick " + TestApp.Number(p.Run("wait"), "To Do | 1 Doing") + " 0");
+            p.Run("wait");
+            return p;
+        }
+
+        /// <summary>Picks the board and list on the Trello page, sets them, and syncs from Home with a pull.</summary>
+        static void SetListAndSync(Device.Phone p, string lists)
+        {
+            p.Run("pick " + TestApp.Number(p.Screen(), "School | 1 Personal") + " 0");
+            p.Run("pick " + TestApp.Number(p.Run("wait"), lists) + " 0");
             Assert.Contains("Success", p.Tap("Set Sync Location"));
             p.Tap("Ok");
             for (int i = 0; i < 4; i++) p.Run("back");
             p.Run("pull");
             p.Run("wait");
+        }
+
+        [Fact]
+        public void HomeworkGoesOnceToTodoistAndTrelloAndBothStayConnected()
+        {
+            var p = Connected();
+            SetListAndSync(p, "To Do | 1 Doing");
 
             var items = TodoistItems();
             var cards = TrelloCards();
@@ -75,6 +90,39 @@ namespace VelleVan.Tests
             p.Run("back");
             p.Tap("(Frame)", 0);
             Assert.Contains("School | 1 Personal", p.Run("wait"));
+            Assert.Empty(p.Errors);
+        }
+
+        [Fact]
+        public void SetBeforePickingDoesNothingAndAListDeletedOnTrelloLeavesLaterSyncsRunning()
+        {
+            var p = Connected();
+            Assert.DoesNotContain("failed", p.Tap("Set Sync Location"));
+            p.Run("pick " + TestApp.Number(p.Screen(), "School | 1 Personal") + " 0");
+            var screen = p.Tap("Set Sync Location");
+            Assert.DoesNotContain("failed", screen);
+            Assert.DoesNotContain("Success", screen);
+            p.Run("pick " + TestApp.Number(p.Screen(), "To Do | 1 Doing") + " 0");
+            p.Tap("Set Sync Location");
+            p.Tap("Ok");
+
+            // The student deletes the chosen list on Trello before the first sync.
+            string file = Path.Combine(TestApp.DataFolder, "trello-" + TrelloToken + ".json");
+            var member = JsonNode.Parse(File.ReadAllText(file));
+            member["boards"][0]["lists"].AsArray().RemoveAt(0);
+            File.WriteAllText(file, member.ToJsonString());
+            for (int i = 0; i < 4; i++) p.Run("back");
+            p.Run("pull");
+            p.Run("wait");
+            Assert.Equal(5, TodoistItems().Length);
+            Assert.Empty(p.Errors);
+
+            // Another list is chosen: the next sync puts the homework there.
+            OpenSync(p);
+            p.Tap("(Frame)", 0);
+            p.Run("wait");
+            SetListAndSync(p, "Doing | 1 Done");
+            Assert.Equal(5, TrelloCards().Length);
             Assert.Empty(p.Errors);
         }
     }
