@@ -552,17 +552,21 @@ namespace VelleVan
             }
             else
             {
-                // Converts DayOfWeek to a Monday-based index, so Monday is 0. No weekend folding
-                // is done here.
-                MainProgram.timetablePage.SelectDay(((int)DateTime.Now.DayOfWeek) - 1);
+                // Converts DayOfWeek to a Monday-based index, so Monday is 0; Saturday and Sunday
+                // fold onto Monday, as the timetable tab opens on weekends.
+                int today = (int)DateTime.Now.DayOfWeek;
+                MainProgram.timetablePage.SelectDay(today == 0 || today == 6 ? 0 : today - 1);
             }
         }
         public void GoToAssessment()
         {
-            // Tab index 3 is assumed to be assessments. recentTest must already be set before this
-            // command runs.
+            // Tab index 3 is assumed to be assessments. With no recent test yet, only the tab
+            // opens.
             MainProgram.mainPage.CurrentPage = MainProgram.mainPage.Children[3];
-            MainProgram.assessmentViewModel.SelectedSubject(recentTest.className, false);
+            if (recentTest != null)
+            {
+                MainProgram.assessmentViewModel.SelectedSubject(recentTest.className, false);
+            }
         }
         public async void GoToExamTimetable()
         {

@@ -81,6 +81,7 @@ namespace VelleVan
                 Title = "";
                 Subcontext = "";
                 Context = "All homework completed or overdue";
+                Relevancy = 0;
 
                 // The count shown as overdue is the whole homework list, which is empty or null
                 // only when there is nothing at all.
