@@ -127,11 +127,14 @@ namespace VelleVan
             }
             else if(!isOffline) 
             {
-                if (await ReconfirmLogin())
+                string check = await CMS.Login(await Filewrite.loadDataByKey("Username", ""), await Filewrite.loadDataByKey("Password", ""));
+                if (check.StartsWith("100"))
                 {
                     await RefreshGlobalData();
                 }
-                else
+                // "800" and "900" are a connection that timed out or failed: the student stays
+                // signed in with the cached data.
+                else if (!check.StartsWith("800") && !check.StartsWith("900"))
                 {
                     Logout();
                 }
@@ -388,8 +391,9 @@ namespace VelleVan
             }
         }
 
-        static async Task UpdateCMSCoreData()
+        static async Task UpdateCMSCoreData(int i = 3)
         {
+            if (i <= 0) return;
             try
             {
                 Stopwatch sw = Stopwatch.StartNew();
@@ -399,14 +403,12 @@ namespace VelleVan
             }
             catch(TaskCanceledException ex)
             {
-                // A cancelled request retries the whole fetch, with no limit on the number of
-                // attempts.
-                await UpdateCMSCoreData();
+                // A cancelled request retries the whole fetch, three attempts in all.
+                await UpdateCMSCoreData(i - 1);
             }
             catch(Exception ex)
             {
-                // Any other failure logs the user out.
-                Logout();
+                // Any other failure is reported; the user stays signed in with the cached data.
                 Diagnostics.ReportError(ex, null);
             }
         }
@@ -545,7 +547,8 @@ namespace VelleVan
             Dictionary<DateTime, Test> pairs = new Dictionary<DateTime, Test>();
             foreach (var subject in Assessments)
             {
-                // Only each subject's first test is considered; a subject with no tests throws.
+                // Only each subject's first test is considered; a subject with no tests is skipped.
+                if (subject.tests.Count == 0) continue;
                 Test tmp = subject.tests[0];
                 tmp.subject = subject.subjectName;
                 tmp.className = subject.className;
