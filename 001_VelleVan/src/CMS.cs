@@ -1184,9 +1184,9 @@ namespace VelleVan
                 if (!exceptionIgnored) Diagnostics.ReportError(e);
                 var tesres = (await Login(userID, passwordRaw)).Substring(0, 3);
                 if (tesres.Equals("100")) return true;
-                // When the login attempt in this failure path does not succeed, the app is logged
-                // out as a whole, not just this call.
-                MainProgram.Logout();
+                // When the portal refuses that login, the app is logged out as a whole, not just
+                // this call; a login that timed out or failed ("800", "900") keeps it signed in.
+                if (!tesres.Equals("800") && !tesres.Equals("900")) MainProgram.Logout();
                 return false;
             }
         }

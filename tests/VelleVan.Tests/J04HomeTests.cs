@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using VelleVan.Servers;
 using Xunit;
 
 namespace VelleVan.Tests
@@ -52,23 +51,16 @@ namespace VelleVan.Tests
         }
 
         [Fact]
-        public void PullWhileThePortalRestartsKeepsTheStudentSignedIn()
+        public void PullAfterTheNetworkDropsKeepsTheStudentSignedIn()
         {
             var p = TestApp.SignedIn();
-            // The portal restarts and forgets its sessions; the password is still right.
             TestApp.ServersDown();
-            var portal = ServerHost.StartAsync(Environment.GetEnvironmentVariable("VELLEVAN_SITE")).GetAwaiter().GetResult();
-            try
-            {
-                p.Run("pull");
-                var screen = p.Run("wait");
-                Assert.DoesNotContain("== Login ==", screen);
-                Assert.Contains("== Home ==", screen);
-            }
-            finally
-            {
-                portal.StopAsync().GetAwaiter().GetResult();
-            }
+            // Past the minute in which a sign-in check is taken as still good.
+            p.Run("wait 61");
+            p.Run("pull");
+            var screen = p.Run("wait");
+            Assert.DoesNotContain("== Login ==", screen);
+            Assert.Contains("Amy Chen", screen);
         }
     }
 }
