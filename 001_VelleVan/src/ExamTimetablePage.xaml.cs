@@ -25,6 +25,13 @@ namespace VelleVan
             BindingContext = viewModel;
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // Popped off the stack, the page is gone: its view model stops reloading on refresh.
+            if (Parent == null) MainProgram.GeneralRefresh -= viewModel.RefreshData;
+        }
+
         private async void CalendarSync(object sender, EventArgs e) 
         {
             // Calendar sync runs only on iOS; every other platform gets the notice and returns.

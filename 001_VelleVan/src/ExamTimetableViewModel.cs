@@ -9,7 +9,7 @@ namespace VelleVan
 {
     /// <summary>
     /// Loads the exam list once on construction and reloads it whenever MainProgram raises
-    /// GeneralRefresh.
+    /// GeneralRefresh, until its page is closed.
     /// </summary>
     public class ExamTimetableViewModel : LoadingPageViewModel{
         ObservableCollection<Exam> _exams = new ObservableCollection<Exam>();

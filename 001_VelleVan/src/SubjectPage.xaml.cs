@@ -36,6 +36,10 @@ namespace VelleVan
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // Follows assessment refreshes again (once), starting with any it missed while hidden.
+            MainProgram.AssessmentRefresh -= viewmodel.RefreshData;
+            MainProgram.AssessmentRefresh += viewmodel.RefreshData;
+            viewmodel.RefreshData();
             // Reloads only when over 30 seconds have passed since the last reload or page
             // creation, so quick returns reuse current results.
             if ((DateTime.Now - lastRefreshed).TotalSeconds > 30)
@@ -43,6 +47,13 @@ namespace VelleVan
                 lastRefreshed = DateTime.Now;
                 CMS.GetAssessments(2);
             }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // A hidden or closed subject page no longer keeps its view model reloading.
+            MainProgram.AssessmentRefresh -= viewmodel.RefreshData;
         }
     }
 }
