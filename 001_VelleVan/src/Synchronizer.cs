@@ -37,10 +37,11 @@ namespace VelleVan
                                                                    , await LoadTodoistPassword()); // Log in
                     Filewrite.saveDataByKey("Todoist", "Connected");
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
                     todoistClient = null; //If the login failed, reset the variable.
-                    Filewrite.saveDataByKey("Todoist", "No");
+                    // Offline or timed out, the stored login is kept for the next start.
+                    if (!(e is TaskCanceledException) && Connectivity.NetworkAccess == NetworkAccess.Internet) Filewrite.saveDataByKey("Todoist", "No");
                 }
                 
             }
@@ -62,9 +63,10 @@ namespace VelleVan
                         return;
                     }
                 }
-                catch(Exception)
+                catch(Exception e)
                 {
-                    Filewrite.saveDataByKey("Trello", "No");
+                    // Offline or timed out, the stored token is kept for the next start.
+                    if (!(e is TaskCanceledException) && Connectivity.NetworkAccess == NetworkAccess.Internet) Filewrite.saveDataByKey("Trello", "No");
                 }
             }
 
