@@ -1985,14 +1985,15 @@ namespace VelleVan
                                 int day = GetDayOfWeekFromStartOfString(colFirst);
                                 // The time is taken from inside the first parentheses. For
                                 // example, "MR (08:00-08:10) (R1)" gives 08:00–08:10, and the room
-                                // becomes "R1" from the last parentheses.
+                                // becomes "R1" from the last parentheses. The class follows the
+                                // last "-" after the time, so "MR (08:00-08:10) MR-10A (R1)" gives 10A.
                                 Tuple<TimeSpan, TimeSpan> ti = GetPeriodByString(cutSess.Split(')').First().Split('(').Last());
                                 Session temp = new Session
                                 {
                                     Name = cutSess,
                                     day = day,
                                     subjectName = "Morning Registration",
-                                    className = cutSess.Split('-').Last().Split('(').First().TrimEnd(' '),
+                                    className = cutSess.Substring(cutSess.IndexOf(')') + 1).Split('-').Last().Split('(').First().TrimEnd(' '),
                                     startTime = ti.Item1,
                                     endTime = ti.Item2,
                                     teacher = "FT",
