@@ -30,7 +30,7 @@ namespace VelleVan
             // Replacing the whole collection raises a property change, so bindings pick up the new
             // list at once.
             activities = new ObservableCollection<Activity>(b);
-            // Called only after a successful fetch; an exception from GetActivity skips it.
+            // GetActivity catches its own errors and gives an empty list, so loading always completes.
             completeLoading();
         }
 

@@ -26,8 +26,8 @@ private string _primaryHouseColor = "#000000";
         }
 
     /// <summary>
-    /// async void, so the constructor returns before items arrive; a failed fetch ends loading
-    /// never, since completeLoading is skipped.
+    /// async void, so the constructor returns before items arrive; a failed fetch gives an empty
+    /// list, since GetDailyBulletin catches its own errors, and loading still completes.
     /// </summary>
     private async void GetData()
     {
