@@ -36,10 +36,10 @@ namespace VelleVan
 
             HttpResponseMessage response = await client.PostAsync(CMS.endpoint + "/endpoint/verify", content);
 
-            string v = await response.Content.ReadAsStringAsync();
-            if (v.Length == 40)
+            string token = await response.Content.ReadAsStringAsync();
+            if (token.Length == 40)
             {
-                Preferences.Set("token", v);
+                Preferences.Set("token", token);
                 Preferences.Set("token_date", DateTime.Now);
                 return true;
             }
@@ -224,16 +224,13 @@ namespace VelleVan
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, CMS.endpoint + "/today/v2/theme/switch");
             request.Content = new FormUrlEncodedContent(postData);
             HttpResponseMessage response = await SendRequest(request);
-            string res = await response.Content.ReadAsStringAsync();
-            return res;
+            return await response.Content.ReadAsStringAsync();
         }
 
         public static async Task<List<Flower>> GetFlowers(string theme)
         {
-            HttpMethod method = HttpMethod.Get;
-
             string username = await Filewrite.loadDataByKey("Username", "");
-            HttpRequestMessage request = new HttpRequestMessage(method, CMS.endpoint + "/today/v2/flowers?sid=" + username);
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, CMS.endpoint + "/today/v2/flowers?sid=" + username);
             HttpResponseMessage response = await SendRequest(request);
 
             string json = await response.Content.ReadAsStringAsync();

@@ -198,9 +198,9 @@ namespace VelleVan
                 string ver = await HttpManager.Version();
                 // Compared as Version values, so "1.10.0" ranks above "1.9.0", unlike a string
                 // comparison.
-                Version tmp = new Version(appVersion);
-                Version tmd = new Version(ver);
-                if (tmd > tmp)
+                Version currentVersion = new Version(appVersion);
+                Version latestVersion = new Version(ver);
+                if (latestVersion > currentVersion)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -336,12 +336,12 @@ namespace VelleVan
                 {
                     if (OneSignalSDK.Xamarin.OneSignal.Default.NotificationPermission == OneSignalSDK.Xamarin.Core.NotificationPermission.Authorized)
                     {
-                        string tmp = await Filewrite.loadDataByKey("sid_for_external", "");
+                        string externalSid = await Filewrite.loadDataByKey("sid_for_external", "");
                         // The push external id is rebound only when the student id changes, and
                         // any previous id is removed first.
-                        if (tmp != sid)
+                        if (externalSid != sid)
                         {
-                            if(tmp != "")
+                            if(externalSid != "")
                             {
                                 await OneSignalSDK.Xamarin.OneSignal.Default.RemoveExternalUserId();
                             }
@@ -391,9 +391,9 @@ namespace VelleVan
             }
         }
 
-        static async Task UpdateCMSCoreData(int i = 3)
+        static async Task UpdateCMSCoreData(int attemptsLeft = 3)
         {
-            if (i <= 0) return;
+            if (attemptsLeft <= 0) return;
             try
             {
                 Stopwatch sw = Stopwatch.StartNew();
@@ -404,7 +404,7 @@ namespace VelleVan
             catch(TaskCanceledException ex)
             {
                 // A cancelled request retries the whole fetch, three attempts in all.
-                await UpdateCMSCoreData(i - 1);
+                await UpdateCMSCoreData(attemptsLeft - 1);
             }
             catch(Exception ex)
             {
@@ -498,16 +498,16 @@ namespace VelleVan
                 }
                 // Converts DayOfWeek to the timetable key: Monday becomes 0 and Friday becomes 4.
                 today--;
-                List<Session> tmp = ProcessedTimetableDay[today].activeSession;
-                if(tmp.Count <= 0)
+                List<Session> todaySessions = ProcessedTimetableDay[today].activeSession;
+                if(todaySessions.Count <= 0)
                 {
                     return null;
                 }
-                for (int i = 0; i < tmp.Count; i++)
+                for (int i = 0; i < todaySessions.Count; i++)
                 {
-                    if (time < tmp[i].startTime)
+                    if (time < todaySessions[i].startTime)
                     {
-                        return tmp[i];
+                        return todaySessions[i];
                     }
                 }
                 // After Friday's last session has started, the next session is Monday's first.
@@ -549,10 +549,10 @@ namespace VelleVan
             {
                 // Only each subject's first test is considered; a subject with no tests is skipped.
                 if (subject.tests.Count == 0) continue;
-                Test tmp = subject.tests[0];
-                tmp.subject = subject.subjectName;
-                tmp.className = subject.className;
-                if (DateTime.TryParse(tmp.date, out DateTime result))
+                Test firstTest = subject.tests[0];
+                firstTest.subject = subject.subjectName;
+                firstTest.className = subject.className;
+                if (DateTime.TryParse(firstTest.date, out DateTime result))
                 {
                     if(DateTime.Now > result)
                     {
@@ -562,7 +562,7 @@ namespace VelleVan
                         {
                             result = result.AddMinutes(1);
                         }
-                        pairs.Add(result, tmp);
+                        pairs.Add(result, firstTest);
                     }
                     
                 }

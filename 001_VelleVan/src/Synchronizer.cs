@@ -54,10 +54,10 @@ namespace VelleVan
                     TrelloAuthorization.Default.AppKey = "YOUR_TRELLO_APP_KEY";
                     TrelloAuthorization.Default.UserToken = await Filewrite.loadDataByKey("TrelloUserCode", "");
                     var factory = new TrelloFactory();
-                    var board = await factory.Me();
+                    var me = await factory.Me();
                     // An empty user name marks Trello as disconnected. This return also skips the
                     // iOS eventkit lookup below.
-                    if (board.UserName == "")
+                    if (me.UserName == "")
                     {
                         Filewrite.saveDataByKey("Trello", "No");
                         return;

@@ -30,11 +30,11 @@ namespace VelleVan
         {
             try
             {
-                var App = Application.Current.Resources;
+                var resources = Application.Current.Resources;
                 // Clearing first keeps only one theme layer; DefaultTheme goes first so later
                 // dictionaries override its keys.
-                App.MergedDictionaries.Clear();
-                App.MergedDictionaries.Add(new DefaultTheme());
+                resources.MergedDictionaries.Clear();
+                resources.MergedDictionaries.Add(new DefaultTheme());
 
                 // An online skin takes precedence over the house theme and ignores the profile.
                 if (await Filewrite.loadDataByKey("OnlineSkin", "false") == "true")
@@ -43,7 +43,7 @@ namespace VelleVan
                     // Missing stored accents fall back to #CCCCCC.
                     dynamicResource.Add("PrimaryAccent", Color.FromHex(await Filewrite.loadDataByKey("PrimaryAccent", "#CCCCCC")));
                     dynamicResource.Add("SecondaryAccent", Color.FromHex(await Filewrite.loadDataByKey("SecondaryAccent", "#CCCCCC")));
-                    App.MergedDictionaries.Add(dynamicResource);
+                    resources.MergedDictionaries.Add(dynamicResource);
                 }
                 else
                 {
@@ -58,24 +58,24 @@ namespace VelleVan
                     switch (house)
                     {
                         case "Fire":
-                            App.MergedDictionaries.Add(new FireTheme());
+                            resources.MergedDictionaries.Add(new FireTheme());
                             break;
                         case "Water":
-                            App.MergedDictionaries.Add(new WaterTheme());
+                            resources.MergedDictionaries.Add(new WaterTheme());
                             break;
                         case "Wood":
-                            App.MergedDictionaries.Add(new WoodTheme());
+                            resources.MergedDictionaries.Add(new WoodTheme());
                             break;
                         case "Metal":
-                            App.MergedDictionaries.Add(new MetalTheme());
+                            resources.MergedDictionaries.Add(new MetalTheme());
                             break;
                         case "Empty":
-                            App.MergedDictionaries.Add(new EmptyTheme());
+                            resources.MergedDictionaries.Add(new EmptyTheme());
                             break;
                         // Any unrecognised house falls back to EmptyTheme, so a theme layer is
                         // always added.
                         default:
-                            App.MergedDictionaries.Add(new EmptyTheme());
+                            resources.MergedDictionaries.Add(new EmptyTheme());
                             break;
                     }
                 }
@@ -189,7 +189,7 @@ namespace VelleVan
                     {
                         name = "House",
                         id = "HouseClassic",
-                        description = $"Designed By Jane Doe",
+                        description = "Designed By Jane Doe",
                         BannerImg = ImageSource.FromResource(
                             $"VelleVan.Images.Banner.{MainProgram.Profile.House}Classic.png",
                             typeof(BannerCustomizationViewModel).GetTypeInfo().Assembly),
