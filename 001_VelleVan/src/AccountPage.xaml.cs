@@ -104,7 +104,6 @@ namespace VelleVan
             Number = MainProgram.Profile.Number;
             Class = MainProgram.Profile.Class;
             House = MainProgram.Profile.House;
-            _ = MainProgram.Profile.Rank;
 
             // The resource name comes from the lowercased house, e.g. "Water" gives
             // "VelleVan.Images.House.water.png". Badge keeps the water image unless that resource

@@ -127,16 +127,17 @@ namespace VelleVan
             MainProgram.NotifyAssessmentRefresh();
             MainProgram.Profile.Name = "Jamie";
             MainProgram.NotifyProfileRefresh();
-            // l1 is the current list; it is kept so existing homework stays after the samples.
-            List<Models.Homework> l1 = MainProgram.Homeworks.homeworks;
-            List<Models.Homework> l2 = new List<Models.Homework>();
+            // existingHomeworks is the current list; it is kept so existing homework stays after the
+            // samples.
+            List<Models.Homework> existingHomeworks = MainProgram.Homeworks.homeworks;
+            List<Models.Homework> sampleHomeworks = new List<Models.Homework>();
             // Due dates are relative to now, so the samples always fall 2 to 4 days ahead of the
             // day they are loaded.
-            l2.Add(
+            sampleHomeworks.Add(
                 new Models.Homework { course = "Ast-AS.E.AST4", teacher = "Frank Herbert", 
                     due = DateTime.Now.AddDays(4).ToString("yyyy-MM-dd"), 
                     desc = "Complete review of Chapter 19 and 20 on Star Formation and Stellar Evolution. Complete exercise 19.6 A" });
-            l2.Add(
+            sampleHomeworks.Add(
                 new Models.Homework
                 {
                     course = "Eng-A1.K.ENG",
@@ -144,7 +145,7 @@ namespace VelleVan
                     due = DateTime.Now.AddDays(2).ToString("yyyy-MM-dd"),
                     desc = "Complete the 4th chapter of My Life, write a short analysis piece using full PEE paragraphcs."
                 });
-            l2.Add(
+            sampleHomeworks.Add(
                 new Models.Homework
                 {
                     course = "His-A1.D.HIS",
@@ -153,11 +154,11 @@ namespace VelleVan
                     desc = "Following the class course on the French Revolution, summarize three causes for the widespread dissent among the French Population."
                 });
             // A new list is built and then assigned, so the samples come first and homeworks ends
-            // up referring to a different list object than l1.
-            List<Models.Homework> l3 = new List<Models.Homework>();
-            l3.AddRange(l2);
-            l3.AddRange(l1);
-            MainProgram.Homeworks.homeworks = l3;
+            // up referring to a different list object than existingHomeworks.
+            List<Models.Homework> combinedHomeworks = new List<Models.Homework>();
+            combinedHomeworks.AddRange(sampleHomeworks);
+            combinedHomeworks.AddRange(existingHomeworks);
+            MainProgram.Homeworks.homeworks = combinedHomeworks;
             MainProgram.NotifyHomeworkRefresh();
         }
     }

@@ -12,7 +12,6 @@ using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;
 using DateTime = System.DateTime;
-using HomePageTaskList = System.Collections.Generic.List<object>;
 using Task = System.Threading.Tasks.Task;
 
 namespace VelleVan {

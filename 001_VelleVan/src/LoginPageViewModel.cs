@@ -27,10 +27,8 @@ namespace VelleVan
 
             if (remember)
             {
-                var username = await Filewrite.loadDataByKey("Username");
-                Username = username;
-                var password = await Filewrite.loadDataByKey("Password");
-                Password = password;
+                Username = await Filewrite.loadDataByKey("Username");
+                Password = await Filewrite.loadDataByKey("Password");
             }
 
         }

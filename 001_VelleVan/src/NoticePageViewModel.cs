@@ -26,7 +26,7 @@ namespace VelleVan
             // picked up by this page.
             primaryHouseColor = MainProgram.housePrimaryColor().ToHex();
             page = _page;
-            TapCommand = selectBulletin;
+            TapCommand = selectNotice;
             GetData();
         }
 
@@ -63,7 +63,7 @@ namespace VelleVan
         /// <summary>
         /// Each read builds a new Command; TapCommand keeps the one made in the constructor.
         /// </summary>
-        public Command selectBulletin
+        public Command selectNotice
         {
             get
             {
@@ -71,7 +71,6 @@ namespace VelleVan
                     // The tapped item's string form is passed as the bulletin key, with "Notice"
                     // as the second argument.
                     page.Navigation.PushAsync(new BulletinDetailPage(val.ToString(), "Notice"),true);
-                    return;
                 });
             }
         }

@@ -37,8 +37,7 @@ namespace VelleVan
         public async void Init()
         {
             await Synchronizer.TodoistConnected();
-            bool b = await Synchronizer.TodoistConnected();
-            isConnected = b;
+            isConnected = await Synchronizer.TodoistConnected();
         }
 
         /// <summary>
