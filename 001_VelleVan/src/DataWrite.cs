@@ -27,7 +27,7 @@ namespace VelleVan
         {
             // Every new DataWrite replaces the shared static connection. The final argument stores
             // DateTime values as ticks.
-            database = new SQLiteAsyncConnection(Constants.DatabasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.SharedCache, true);
+            database = new SQLiteAsyncConnection(Constants.DatabasePath, Constants.Flags, true);
         }
 
         public Task<List<DataItem>> GetItemsAsync()

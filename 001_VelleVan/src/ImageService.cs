@@ -29,9 +29,9 @@ namespace VelleVan
             return Preferences.Get(fileName, string.Empty);
         }
 
-        public static void SaveToDisk(string imageFileName, byte[] imageAsBase64String)
+        public static void SaveToDisk(string imageFileName, byte[] imageBytes)
         {
-            Preferences.Set(imageFileName, System.Convert.ToBase64String(imageAsBase64String));
+            Preferences.Set(imageFileName, System.Convert.ToBase64String(imageBytes));
         }
 
         public static ImageSource GetFromDisk(string imageFileName)

@@ -29,8 +29,8 @@ namespace VelleVan.Models
                 {
                     // The start time is added to midnight of the parsed day; if it does not parse,
                     // the exam is taken to start at midnight.
-                    if (TimeSpan.TryParse(Time.Split("-")[0], out TimeSpan result2))
-                        result = result + result2;
+                    if (TimeSpan.TryParse(Time.Split("-")[0], out TimeSpan startTime))
+                        result = result + startTime;
                     return result;
                 }
                 else
@@ -49,8 +49,8 @@ namespace VelleVan.Models
                 if (DateTime.TryParse(Date.Split(' ')[4], out DateTime result))
                 {
                     // Only the end time is added here.
-                    if (TimeSpan.TryParse(Time.Split("-")[1], out TimeSpan result2))
-                        result = result + result2;
+                    if (TimeSpan.TryParse(Time.Split("-")[1], out TimeSpan endTime))
+                        result = result + endTime;
                     return result;
                 }
                 else
@@ -69,8 +69,7 @@ namespace VelleVan.Models
                 var piece = Date.Split(' ')[4];
                 if (DateTime.TryParse(piece, out DateTime result))
                 {
-                    string converted = result.ToString("ddd dd MMM", culture);
-                    return converted;
+                    return result.ToString("ddd dd MMM", culture);
                 } else
                     return piece;
             }
@@ -174,8 +173,7 @@ namespace VelleVan.Models
                 var piece = Date.Split(' ')[4];
                 if (DateTime.TryParse(piece, out DateTime result))
                 {
-                    string converted = result.ToString("yyyy-M-d", culture);
-                    return converted;
+                    return result.ToString("yyyy-M-d", culture);
                 }
                 else
                     return piece;

@@ -120,7 +120,7 @@ namespace VelleVan.Models
 
                 string maxtext = rgx.Replace(max, "");
 
-                var scorevalue = double.Parse(scoreNumber.ToString(), CultureInfo.InvariantCulture);
+                var scorevalue = double.Parse(scoreNumber, CultureInfo.InvariantCulture);
                 var maxscorevalue = double.Parse(maxtext, CultureInfo.InvariantCulture);
 
                 // Capped at 1, e.g. 22 out of 20 gives 1. A max of 0 with a score of 0 divides 0

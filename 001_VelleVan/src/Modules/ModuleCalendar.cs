@@ -18,9 +18,9 @@ namespace VelleVan.Modules
         {
             base.OnTap();
 
-            CalendarPage App = new CalendarPage();
+            CalendarPage calendarPage = new CalendarPage();
             // viewModel must be assigned before a tap, or this dereference throws.
-            viewModel.homepage.Navigation.PushAsync(App);
+            viewModel.homepage.Navigation.PushAsync(calendarPage);
         }
     }
 }

@@ -19,8 +19,8 @@ namespace VelleVan.Modules
         {
             base.OnTap();
 
-            WebCmsPage elh = new WebCmsPage();
-            viewModel.homepage.Navigation.PushAsync(elh);
+            WebCmsPage webCmsPage = new WebCmsPage();
+            viewModel.homepage.Navigation.PushAsync(webCmsPage);
         }
     }
 }
