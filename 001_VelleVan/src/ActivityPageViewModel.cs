@@ -25,11 +25,11 @@ namespace VelleVan
 
         async void Refresh()
         {
-            var b = await CMS.GetActivity(3);
+            var fetchedActivities = await CMS.GetActivity(3);
 
             // Replacing the whole collection raises a property change, so bindings pick up the new
             // list at once.
-            activities = new ObservableCollection<Activity>(b);
+            activities = new ObservableCollection<Activity>(fetchedActivities);
             // GetActivity catches its own errors and gives an empty list, so loading always completes.
             completeLoading();
         }

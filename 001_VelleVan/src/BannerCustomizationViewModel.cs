@@ -41,7 +41,7 @@ namespace VelleVan
 					var serverVersion = new Version(banner.version);
 					if (banner.type == "html")
 					{
-						string processedString;
+						string bannerHtml;
 						// Any version difference, including a lower server version, triggers a
 						// fresh download.
 						if(serverVersion!=currentVersion){
@@ -49,14 +49,13 @@ namespace VelleVan
         					var htmlString = await(await client.GetAsync(banner.link)).Content.ReadAsStringAsync();
 							
 							await Filewrite.saveDataByKeyTask("banner_html_"+banner.id,htmlString);
-							processedString = htmlString;
+							bannerHtml = htmlString;
 						}else{
 							// Falls back to an empty string when nothing was cached under this
 							// key.
-							var htmlString = await Filewrite.loadDataByKey("banner_html_"+banner.id,"");
-							processedString = htmlString;
+							bannerHtml = await Filewrite.loadDataByKey("banner_html_"+banner.id,"");
 						}
-						banner.webViewSource = ThemeManager.GetBannerWebviewSource(ThemeManager.ProcessHtmlFile(processedString));
+						banner.webViewSource = ThemeManager.GetBannerWebviewSource(ThemeManager.ProcessHtmlFile(bannerHtml));
 					}
 					else if (banner.type == "img")
 					{

@@ -20,11 +20,11 @@ namespace VelleVan
 		}
 		public async void Initialize()
 		{
-			var x = await CMS.GetBulletinContent(this.href, 3);
+			var html = await CMS.GetBulletinContent(this.href, 3);
 			// On a null result the placeholder content stays and the title remains empty.
-			if (x == null) return;
-			x = GetOvverideRes(x);
-			this.Content = x;
+			if (html == null) return;
+			html = GetOvverideRes(html);
+			this.Content = html;
 			// The title is set only after content arrives.
 			this.title = "Bulletin";
 		}

@@ -40,10 +40,10 @@ namespace VelleVan
 
         public async void Refresh()
         {
-            var course = await VelleVan.CMS.GetCourseInfo(3);
+            var courses = await VelleVan.CMS.GetCourseInfo(3);
             // A new collection is assigned rather than the old one refilled, so SetProperty raises
             // one change notification for the whole list.
-            this.course = new ObservableCollection<Course>(course);
+            this.course = new ObservableCollection<Course>(courses);
             this.primaryHouseColor = MainProgram.housePrimaryColor().ToHex();
             // Called only after both properties are set, so the page stops loading with its data
             // in place.

@@ -65,7 +65,7 @@ namespace VelleVan
 
             // Only events from now until five days after the latest exam are searched, so earlier
             // copies outside that window are never removed.
-            var prev = await CrossCalendars.Current.GetEventsAsync(selectedCalendar, DateTime.Now, exams.Last().parsedDatetime.AddDays(5));
+            var existingEvents = await CrossCalendars.Current.GetEventsAsync(selectedCalendar, DateTime.Now, exams.Last().parsedDatetime.AddDays(5));
             foreach (var exam in exams)
             {
                 var examEvent = new CalendarEvent()
@@ -79,11 +79,11 @@ namespace VelleVan
 
                 // Earlier copies are matched by name alone (subject plus code), so any event in
                 // the window with the same name is deleted, not only ones this page added.
-                var ev = prev.Where(x => x.Name == examEvent.Name);
+                var sameNameEvents = existingEvents.Where(x => x.Name == examEvent.Name);
 
-                foreach (var evv in ev)
+                foreach (var oldEvent in sameNameEvents)
                 {
-                    await CrossCalendars.Current.DeleteEventAsync(selectedCalendar, evv);
+                    await CrossCalendars.Current.DeleteEventAsync(selectedCalendar, oldEvent);
                 }
                 // The old copies are deleted first so that each sync leaves one event per exam
                 // instead of adding duplicates.

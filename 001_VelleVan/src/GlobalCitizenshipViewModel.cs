@@ -19,8 +19,7 @@ namespace VelleVan
         public async void RefreshData()
         {
             // The argument 3 is passed through to CMS.GetGlobalCitizenship unchanged.
-            ObservableCollection<AchivementStrand> strands = new ObservableCollection<AchivementStrand>(await CMS.GetGlobalCitizenship(3));
-            achievements = strands;
+            achievements = new ObservableCollection<AchivementStrand>(await CMS.GetGlobalCitizenship(3));
             completeLoading();
         }
 

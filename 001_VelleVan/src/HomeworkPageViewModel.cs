@@ -91,10 +91,10 @@ namespace VelleVan
             if (MainProgram.Homeworks == null)
                 return;
             homeworks = new ObservableCollection<Homework>(MainProgram.Homeworks.homeworks);
-            int tp = await CMS.GetHomeworkTotal();
+            int pageTotal = await CMS.GetHomeworkTotal();
             loadedPage = 1;
-            if (tp > 0)
-                totalPages = tp;
+            if (pageTotal > 0)
+                totalPages = pageTotal;
         }
 
         public async void OnThresholdReach(object sender, EventArgs e)
@@ -109,10 +109,10 @@ namespace VelleVan
             isbusy = true;
             if (loadedPage < totalPages)
             {
-                List<Homework> hws = (await CMS.GetHomeworkByPage(loadedPage + 1)).homeworks;
+                List<Homework> nextPageHomeworks = (await CMS.GetHomeworkByPage(loadedPage + 1)).homeworks;
                 loadedPage++;
-                for (int i = 0; i < hws.Count; i++)
-                    homeworks.Add(hws[i]);
+                for (int i = 0; i < nextPageHomeworks.Count; i++)
+                    homeworks.Add(nextPageHomeworks[i]);
             }
             isbusy = false;
         }

@@ -18,13 +18,13 @@ namespace VelleVan
         }
         public async void Initialize()
         {
-            string d = await CMS.GetNoticeContent(href, 3); 
+            string html = await CMS.GetNoticeContent(href, 3); 
             // On a null result the placeholder content stays and the title remains empty.
-            if (d == null) return;
+            if (html == null) return;
             // The fetched notice gets the same wrapping as the placeholder before it is shown.
-            d = GetOvverideRes(d);
+            html = GetOvverideRes(html);
 
-            Content = d;
+            Content = html;
             // The title appears only once the content has been assigned.
             this.title = "Notice";
         }

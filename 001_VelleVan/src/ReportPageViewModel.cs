@@ -19,10 +19,10 @@ namespace VelleVan
         /// </summary>
         private async void GetData(string href)
         {
-            var d = await CMS.GetReport(href, 3);
-            if (d.CanParse)
+            var report = await CMS.GetReport(href, 3);
+            if (report.CanParse)
             {
-                reports = new ObservableCollection<ReportRecord>(d.Records);
+                reports = new ObservableCollection<ReportRecord>(report.Records);
                 completeLoading();
             }
             else

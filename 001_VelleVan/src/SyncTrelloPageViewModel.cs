@@ -89,9 +89,9 @@ namespace VelleVan
 
         public async void OnPickerChangeValue(object sender, EventArgs ev)
         {
-            Picker pick = sender as Picker; 
+            Picker picker = sender as Picker; 
             // Assumes the picker is filled from boards, so SelectedIndex lines up with iboards.
-            IBoard board = iboards[pick.SelectedIndex];
+            IBoard board = iboards[picker.SelectedIndex];
             // Lists are refreshed before reading so the list picker shows the board's current
             // lists.
             await board.Lists.Refresh(false, new CancellationToken());
@@ -108,9 +108,9 @@ namespace VelleVan
             // OnPickerChangeValue, and until then the tap does nothing.
             int index = page.GetListPickerValue();
             if (index < 0 || index >= ilists.Count) return;
-            var lid = ilists[index].Id;
+            var listId = ilists[index].Id;
             Filewrite.saveDataByKey("TrelloSyncBoard", currentBoardID);
-            Filewrite.saveDataByKey("TrelloSyncList", lid);
+            Filewrite.saveDataByKey("TrelloSyncList", listId);
             page.DisplayAlert("Success", "Set homework position for trello.", "Ok");
         }
 
