@@ -95,39 +95,39 @@ namespace VelleVan
                 // The cookie container is restored from storage and reused. A session that is
                 // still valid can then pass the cookie check below without resending the password.
                 var cookieContainer = await Filewrite.LoadHTTPClient();
-                var wv = DependencyService.Get<IMyOwnNetService>().GetHttpClientHandler();
+                var handler = DependencyService.Get<IMyOwnNetService>().GetHttpClientHandler();
 
-                wv.CookieContainer = cookieContainer;
+                handler.CookieContainer = cookieContainer;
                 //Enable Keep Cookies
-                wv.UseCookies = true;
+                handler.UseCookies = true;
                 // Redirects are not followed, so an expired session surfaces as a non-200 status
                 // instead of a followed redirect to a login page that returns 200. The cookie
                 // check and VerifyLoginState both depend on that.
-                wv.AllowAutoRedirect = false;
+                handler.AllowAutoRedirect = false;
 
                 // Each call replaces the shared client. Requests already running keep the old
                 // instance, and new calls use this one.
-                client = new HttpClient(wv)
+                client = new HttpClient(handler)
                 {
                     BaseAddress = baseAddress
                 };
 
-                var _do = true;
+                var retry = true;
 
                 // Adding the User-Agent header throws FormatException when the string is not a
                 // valid header value. The loop then repeats with the plain form.
-                var id = UserAgentHelper.GetUserAgent();
-                while (_do)
+                var userAgent = UserAgentHelper.GetUserAgent();
+                while (retry)
                 {
-                    _do = false;
+                    retry = false;
                     try
                     {
-                        client.DefaultRequestHeaders.Add("User-Agent", id);
+                        client.DefaultRequestHeaders.Add("User-Agent", userAgent);
                     }
                     catch (FormatException)
                     {
-                        _do = true;
-                        id = UserAgentHelper.GetUserAgent(true);
+                        retry = true;
+                        userAgent = UserAgentHelper.GetUserAgent(true);
                     }
 
                 }
@@ -141,8 +141,8 @@ namespace VelleVan
                 // saved again.
                 if (forgetCookie == false)
                 {
-                    HttpResponseMessage tesr = await client.GetAsync(site + "/user/" + userID + "/");
-                    if (tesr.StatusCode == System.Net.HttpStatusCode.OK)
+                    HttpResponseMessage homePageResponse = await client.GetAsync(site + "/user/" + userID + "/");
+                    if (homePageResponse.StatusCode == System.Net.HttpStatusCode.OK)
                     {
                         Filewrite.SaveHTTPClient(cookieContainer);
                         LoggedIn = true;
@@ -200,8 +200,8 @@ namespace VelleVan
                     // The raw response body is Base64-encoded from its UTF-8 bytes before being
                     // handed over as the user token. For example, a 175-byte ASCII body becomes
                     // 236 Base64 characters.
-                    var sb = Convert.ToBase64String(Encoding.UTF8.GetBytes(respBody));
-                    await HttpManager.GetUserToken(userID, sb);
+                    var base64token = Convert.ToBase64String(Encoding.UTF8.GetBytes(respBody));
+                    await HttpManager.GetUserToken(userID, base64token);
                     LoggedIn = true;
                     // The cookies are saved only after a successful login, so a failed attempt
                     // does not overwrite a working stored session.
@@ -298,34 +298,34 @@ namespace VelleVan
                 // A registration whose day (e.g. -1) is not in the timetable is left out.
                 if (!MainProgram.ProcessedTimetableDay.ContainsKey(item.Key)) continue;
                 List<Session> subjs = MainProgram.ProcessedTimetableDay[item.Key].allSession;
-                int size = 0;
+                int insertIndex = 0;
                 // The registration is placed before the first session that starts strictly later
                 // than it. If no such session is found, the index stays at 0.
                 for (int i = 0; i < subjs.Count; i++)
                 {
                     if (subjs[i].startTime > item.Value.startTime)
                     {
-                        size = i;
+                        insertIndex = i;
                         break;
                     }
                 }
 
-                MainProgram.ProcessedTimetableDay[item.Key].allSession.Insert(size, item.Value);
+                MainProgram.ProcessedTimetableDay[item.Key].allSession.Insert(insertIndex, item.Value);
 
                 // The active list is searched separately because it can differ from allSession
                 // when alternative sessions exist.
                 List<Session> actSubjs = MainProgram.ProcessedTimetableDay[item.Key].activeSession;
-                int actSize = 0;
+                int actInsertIndex = 0;
                 for (int i = 0; i < actSubjs.Count; i++)
                 {
                     if (actSubjs[i].startTime > item.Value.startTime)
                     {
-                        actSize = i;
+                        actInsertIndex = i;
                         break;
                     }
                 }
 
-                MainProgram.ProcessedTimetableDay[item.Key].activeSession.Insert(actSize, item.Value);
+                MainProgram.ProcessedTimetableDay[item.Key].activeSession.Insert(actInsertIndex, item.Value);
             }
             MainProgram.NotifyTimetableRefresh();
 
@@ -363,11 +363,11 @@ namespace VelleVan
                     original.Add(j, day);
                     // JSON keys are the day prefix followed by the period name. For example, "Tu3"
                     // is Tuesday period 3 and "MLunchtime" is Monday lunch.
-                    string index = new[] { "M", "Tu", "W", "Th", "F" }[j];
+                    string dayPrefix = new[] { "M", "Tu", "W", "Th", "F" }[j];
                     Session previous = new Session();
                     foreach (var name in names)
                     {
-                        var dayString = (string)obj[index + name];
+                        var dayString = (string)obj[dayPrefix + name];
                         // Empty cells are skipped. A missing key gives null, which is not equal to
                         // "", so it reaches LoadHtml.
                         if (dayString != "")
@@ -404,11 +404,11 @@ namespace VelleVan
                                         // A name such as "Maths-10A" splits into subject "Maths"
                                         // and class "10A". A name without a dash becomes the
                                         // subject only.
-                                        var _tesst = ones.Name.Split('-');
-                                        if (_tesst.Length >= 2)
+                                        var nameParts = ones.Name.Split('-');
+                                        if (nameParts.Length >= 2)
                                         {
-                                            ones.subjectName = _tesst[0];
-                                            ones.className = _tesst[1];
+                                            ones.subjectName = nameParts[0];
+                                            ones.className = nameParts[1];
                                         }
                                         else ones.subjectName = ones.Name;
                                         original[j].allSession.Add(ones);
@@ -425,11 +425,11 @@ namespace VelleVan
                                         alters.classroom = teacherData.Split(new[] { '(', ')' })[1];
                                         alters.Id = alter.ChildNodes[3].InnerText;
                                         alters.isAlt = true;
-                                        var test = alters.Name.Split('-');
-                                        if (test.Length >= 2)
+                                        var nameParts = alters.Name.Split('-');
+                                        if (nameParts.Length >= 2)
                                         {
-                                            alters.subjectName = test[0];
-                                            alters.className = test[1];
+                                            alters.subjectName = nameParts[0];
+                                            alters.className = nameParts[1];
                                         }
                                         else alters.subjectName = alters.Name;
                                         // The alternative always goes into allSession. It goes
@@ -454,11 +454,11 @@ namespace VelleVan
                                     var teacherData = actives.ChildNodes[2].InnerText;
                                     ones.teacher = teacherData.Split(new[] { '(', ')' })[3];
                                     ones.classroom = teacherData.Split(new[] { '(', ')' })[1];
-                                    var _tesst = ones.Name.Split('-');
-                                    if (_tesst.Length >= 2)
+                                    var nameParts = ones.Name.Split('-');
+                                    if (nameParts.Length >= 2)
                                     {
-                                        ones.subjectName = _tesst[0];
-                                        ones.className = _tesst[1];
+                                        ones.subjectName = nameParts[0];
+                                        ones.className = nameParts[1];
                                     }
                                     else ones.subjectName = ones.Name;
 
@@ -564,21 +564,20 @@ namespace VelleVan
                         }
                         else
                         {
-                            var test2 = new Test();
-                            test2.date = columns[0].InnerText.Trim();
-                            test2.teacher = columns[1].InnerText.Trim();
-                            test2.name = columns[2].InnerText.Trim();
-                            test2.type = columns[3].InnerText.Trim();
-                            test2.score = columns[4].InnerText.Trim();
-                            test2.max = columns[5].InnerText.Trim();
-                            test2.avg = columns[6].InnerText.Trim();
+                            var test = new Test();
+                            test.date = columns[0].InnerText.Trim();
+                            test.teacher = columns[1].InnerText.Trim();
+                            test.name = columns[2].InnerText.Trim();
+                            test.type = columns[3].InnerText.Trim();
+                            test.score = columns[4].InnerText.Trim();
+                            test.max = columns[5].InnerText.Trim();
+                            test.avg = columns[6].InnerText.Trim();
                             //Colours
-                            var backcolour = row.GetAttributeValue("bgcolor", "#FFF68F");
-                            test2.color = backcolour;
+                            test.color = row.GetAttributeValue("bgcolor", "#FFF68F");
 
                             // A test row before any header has no current subject and throws
                             // NullReference, which ends the parse.
-                            current.tests.Add(test2);
+                            current.tests.Add(test);
                         }
                     }
                 }
@@ -594,23 +593,17 @@ namespace VelleVan
             }
             catch (TaskCanceledException)
             {
-                var _ = tries - 1;
-                tries = _;
-                await GetAssessments(_);
+                await GetAssessments(tries - 1);
                 return;
             }
             catch (HttpRequestException)
             {
-                var _ = tries - 1;
-                tries = _;
-                await GetAssessments(_);
+                await GetAssessments(tries - 1);
                 return;
             }
             catch (TimeoutException)
             {
-                var _ = tries - 1;
-                tries = _;
-                await GetAssessments(_);
+                await GetAssessments(tries - 1);
                 return;
             }
             catch (Exception e)
@@ -629,8 +622,8 @@ namespace VelleVan
             if (!verify) return 0;
             try
             {
-                var questef = site + "/user/" + userID + "/homework/";
-                var data = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
+                var url = site + "/user/" + userID + "/homework/";
+                var data = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(data);
                 // The pager is the second div with class 'top10'. Its anchors are the page links,
@@ -641,8 +634,7 @@ namespace VelleVan
                 // The page number is the fourth path segment before the query. For example,
                 // "/user/s1/homework/7/?x=1" splits to ["user","s1","homework","7"], which gives
                 // 7.
-                var lastPage = int.Parse(lastRef.GetAttributeValue("href", "0").Split('?')[0].Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries)[3].ToString());
-                return lastPage;
+                return int.Parse(lastRef.GetAttributeValue("href", "0").Split('?')[0].Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries)[3]);
             }
             catch (TaskCanceledException)
             {
@@ -697,8 +689,8 @@ namespace VelleVan
             if (!verify) return new Homeworks();
             try
             {
-                var questef = $"{site}/user/{userID}/homework/{page}/";
-                var data = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
+                var url = $"{site}/user/{userID}/homework/{page}/";
+                var data = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
                 Homeworks packed = new Homeworks();
                 packed.homeworks = new List<Homework>();
                 packed.i = page;
@@ -757,16 +749,16 @@ namespace VelleVan
             if (!verify || tries <= 0) return new List<AttendanceRecord>();
             try
             {
-                var questef = site + "/user/" + userID + "/attendance/";
-                var data = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
+                var url = site + "/user/" + userID + "/attendance/";
+                var data = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(data);
-                List<AttendanceRecord> temppc = new List<AttendanceRecord>();
+                List<AttendanceRecord> records = new List<AttendanceRecord>();
                 // The records are rows of the second table on the page. The first row and the last
                 // row are removed as non-data rows, so the table needs at least two rows.
-                var tables = doc.DocumentNode.SelectNodes(".//table")[1].SelectNodes(".//tr");
-                tables.RemoveAt(0);
-                tables.RemoveAt(tables.Count - 1);
+                var rows = doc.DocumentNode.SelectNodes(".//table")[1].SelectNodes(".//tr");
+                rows.RemoveAt(0);
+                rows.RemoveAt(rows.Count - 1);
                 //Key[Attendance Type] = Corresponding Name of Colour Section
                 var _attendanceMap = new Dictionary<AttendanceType, string>()
                 {
@@ -777,18 +769,18 @@ namespace VelleVan
                     { AttendanceType.Unrecorded, "white" },
                     { AttendanceType.Early, "gray"}
                 };
-                foreach (var table in tables)
+                foreach (var row in rows)
                 {
-                    var innerTable = table.SelectNodes(".//td[@class='tafeyl_ay']")[1].SelectNodes(".//span");
+                    var dateSpans = row.SelectNodes(".//td[@class='tafeyl_ay']")[1].SelectNodes(".//span");
                     // The date is built from the first two spans of the second 'tafeyl_ay' cell,
                     // joined with a dash.
-                    var dateRaw = innerTable[0].InnerText + "-" + innerTable[1].InnerText;
+                    var dateRaw = dateSpans[0].InnerText + "-" + dateSpans[1].InnerText;
                     var needed = new List<(HtmlNode node, AttendanceType type)>();
                     for (int j = 0; j < _attendanceMap.Count; j++) //Collect cells carrying an indicating status
                     {
                         // The iteration order of the map's values and keys must agree so that
                         // index j pairs each colour with its type.
-                        var current = table.SelectNodes(".//td[@class='tafeyl_ay " + _attendanceMap.Values.ElementAt(j) + "']");
+                        var current = row.SelectNodes(".//td[@class='tafeyl_ay " + _attendanceMap.Values.ElementAt(j) + "']");
                         if (current != null && current.Count > 0)
                         {
                             if (current.Any(x => x.HasChildNodes))
@@ -827,18 +819,18 @@ namespace VelleVan
                         }
                         foreach (var entity in needed)
                         {
-                            var catched = entity.Item1;
+                            var cell = entity.Item1;
                             AttendanceType type = entity.Item2;
                             // Cells with no inner HTML produce no record.
-                            if (catched.InnerHtml == "") continue;
+                            if (cell.InnerHtml == "") continue;
 
-                            AttendanceRecord attd = new AttendanceRecord(catched.SelectSingleNode(".//font").InnerText, dateRaw, type);
-                            temppc.Add(attd);
+                            AttendanceRecord attd = new AttendanceRecord(cell.SelectSingleNode(".//font").InnerText, dateRaw, type);
+                            records.Add(attd);
                         }
                     }
                 }
 
-                return temppc;
+                return records;
 
             }
             catch (TaskCanceledException)
@@ -864,8 +856,8 @@ namespace VelleVan
 
             try
             {
-                var questef = site + "/user/" + userID + "/student/examtimetable/";
-                var strings = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
+                var url = site + "/user/" + userID + "/student/examtimetable/";
+                var strings = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 // Exam rows are identified by an empty class attribute. No match gives null, and
@@ -877,13 +869,13 @@ namespace VelleVan
                     VelleVan.Models.Exam examItem = new VelleVan.Models.Exam();
                     // Cell 0 is not read. Cells 1 to 6 are code, subject, date, time, room and
                     // seat.
-                    var rows = exam.SelectNodes("./td");
-                    examItem.Code = rows[1].InnerText;
-                    examItem.Subject = rows[2].InnerText;
-                    examItem.Date = rows[3].InnerText.Replace("&nbsp;", " ");
-                    examItem.Time = rows[4].InnerText;
-                    examItem.Room = rows[5].InnerText;
-                    examItem.SeatNo = rows[6].InnerText;
+                    var cells = exam.SelectNodes("./td");
+                    examItem.Code = cells[1].InnerText;
+                    examItem.Subject = cells[2].InnerText;
+                    examItem.Date = cells[3].InnerText.Replace("&nbsp;", " ");
+                    examItem.Time = cells[4].InnerText;
+                    examItem.Room = cells[5].InnerText;
+                    examItem.SeatNo = cells[6].InnerText;
                     examTimetable.Add(examItem);
                 }
                 Filewrite.saveDataByKey("ExamTimetable", JsonConvert.SerializeObject(examTimetable));
@@ -917,8 +909,8 @@ namespace VelleVan
             VelleVan.Models.Profile profile = new VelleVan.Models.Profile();
             try
             {
-                var questef = site + "/user/" + userID + "/";
-                var strings = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
+                var url = site + "/user/" + userID + "/";
+                var strings = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
 
@@ -978,30 +970,30 @@ namespace VelleVan
                 // cached.
                 if (strings.Length < 10) return bulletins;
 
-                var _articles = (JObject)JsonConvert.DeserializeObject(strings);
-                var obj = (string)_articles["page_content"];
+                var json = (JObject)JsonConvert.DeserializeObject(strings);
+                var pageContent = (string)json["page_content"];
 
                 HtmlDocument doc = new HtmlDocument();
-                doc.LoadHtml(obj);
+                doc.LoadHtml(pageContent);
                 var docRow = doc.DocumentNode.SelectNodes("//tr");
                 foreach (var node in docRow)
                 {
                     try
                     {
-                        var rows = node.SelectNodes("./td");
+                        var cells = node.SelectNodes("./td");
                         // Only rows with more than seven cells are bulletins. A row that throws is
                         // skipped and does not stop the rest.
-                        if (rows != null && rows.Count > 7)
+                        if (cells != null && cells.Count > 7)
                         {
                             Bulletin bulletin = new Bulletin();
-                            bulletin.Applicant = ProcessImproperString(rows[1].InnerText);
-                            bulletin.Subject = rows[2].InnerText;
-                            bulletin.Category = rows[3].InnerText;
-                            bulletin.InformTime = rows[4].InnerText; //Date of release
-                            bulletin.CreateTime = rows[5].InnerText; // Date of creation
+                            bulletin.Applicant = ProcessImproperString(cells[1].InnerText);
+                            bulletin.Subject = cells[2].InnerText;
+                            bulletin.Category = cells[3].InnerText;
+                            bulletin.InformTime = cells[4].InnerText; //Date of release
+                            bulletin.CreateTime = cells[5].InnerText; // Date of creation
                             // Cell 7's second child node holds the link, because child 0 is the
                             // whitespace text before it.
-                            bulletin.Ref = rows[7].ChildNodes[1].Attributes["href"].Value; //Direct Link to content
+                            bulletin.Ref = cells[7].ChildNodes[1].Attributes["href"].Value; //Direct Link to content
                             bulletin.Subject = ProcessImproperString(bulletin.Subject);
                             bulletin.Category = ProcessImproperString(bulletin.Category);
                             bulletin.CreateTime = ProcessImproperString(bulletin.CreateTime);
@@ -1171,8 +1163,8 @@ namespace VelleVan
                 {
                     // Only the status prefix of the login result matters here. "100" covers both
                     // reuse of the cookie session and a fresh password login.
-                    var tesres = (await Login(userID, passwordRaw)).Substring(0, 3);
-                    if (tesres.Equals("100")) return true;
+                    var loginStatus = (await Login(userID, passwordRaw)).Substring(0, 3);
+                    if (loginStatus.Equals("100")) return true;
                 }
                 return false;
             }
@@ -1182,11 +1174,11 @@ namespace VelleVan
                 // reported. Every exception still leads to one more login attempt.
                 var exceptionIgnored = e is TaskCanceledException || e is HttpRequestException;
                 if (!exceptionIgnored) Diagnostics.ReportError(e);
-                var tesres = (await Login(userID, passwordRaw)).Substring(0, 3);
-                if (tesres.Equals("100")) return true;
+                var loginStatus = (await Login(userID, passwordRaw)).Substring(0, 3);
+                if (loginStatus.Equals("100")) return true;
                 // When the portal refuses that login, the app is logged out as a whole, not just
                 // this call; a login that timed out or failed ("800", "900") keeps it signed in.
-                if (!tesres.Equals("800") && !tesres.Equals("900")) MainProgram.Logout();
+                if (!loginStatus.Equals("800") && !loginStatus.Equals("900")) MainProgram.Logout();
                 return false;
             }
         }
@@ -1300,15 +1292,15 @@ namespace VelleVan
                 var strings = await (await client.GetAsync(site + "/user/" + userID + "/report/")).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
-                var rows = doc.DocumentNode.SelectNodes("//table[@class='mark_tabl a12']");
+                var tables = doc.DocumentNode.SelectNodes("//table[@class='mark_tabl a12']");
                 // The first matching table is not a report entry and is removed.
-                rows.RemoveAt(0);
+                tables.RemoveAt(0);
                 var result = new List<Report>();
-                if (rows.Count > 0)
+                if (tables.Count > 0)
                 {
-                    foreach (var row in rows)
+                    foreach (var table in tables)
                     {
-                        var data = row.ChildNodes;
+                        var data = table.ChildNodes;
                         // One Report object is created per table and added once for each
                         // qualifying child, so the last qualifying child's values win for all of
                         // them.
@@ -1471,11 +1463,11 @@ namespace VelleVan
                         var type = node.SelectNodes(".//strong");
                         if (type != null)
                         {
-                            foreach (var __ in type)
+                            foreach (var typeNode in type)
                             {
                                 // Event types are the strong texts in the cell, with duplicates
                                 // dropped.
-                                if (!calendarEvent.Type.Contains(__.InnerText)) calendarEvent.Type.Add(__.InnerText);
+                                if (!calendarEvent.Type.Contains(typeNode.InnerText)) calendarEvent.Type.Add(typeNode.InnerText);
                             }
                         }
                         var content = node.SelectNodes(".//span");
@@ -1518,7 +1510,7 @@ namespace VelleVan
                 doc.LoadHtml(page);
                 // Returns the inner HTML of the first 'cn_div' block. A missing block throws, is
                 // reported, and gives null.
-                return doc.DocumentNode.SelectSingleNode("//div[contains(@class, 'cn_div')]").InnerHtml; ;
+                return doc.DocumentNode.SelectSingleNode("//div[contains(@class, 'cn_div')]").InnerHtml;
             }
             catch (TaskCanceledException)
             {
@@ -1960,8 +1952,8 @@ namespace VelleVan
             try
             {
                 if (!await VerifyLoginState()) return res;
-                var questef = site + "/user/" + userID + "/curriculum/";
-                var strings = await (await client.GetAsync(questef)).Content.ReadAsStringAsync();
+                var url = site + "/user/" + userID + "/curriculum/";
+                var strings = await (await client.GetAsync(url)).Content.ReadAsStringAsync();
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(strings);
                 var tbody = doc.DocumentNode.SelectSingleNode("//table[@class=\"mark_tabl a12\"]");
@@ -1970,11 +1962,11 @@ namespace VelleVan
                 char[] split = new[] { '\t', '\n' };
                 foreach (var tr in trs)
                 {
-                    var sths = tr.SelectNodes("td");
-                    if (sths != null)
+                    var cells = tr.SelectNodes("td");
+                    if (cells != null)
                     {
-                        string colFirst = sths[0].InnerText.Trim(split);
-                        var data = sths[1].InnerText;
+                        string colFirst = cells[0].InnerText.Trim(split);
+                        var data = cells[1].InnerText;
                         var daysess = data.Split("\n");
                         foreach (var item in daysess)
                         {
@@ -1988,7 +1980,7 @@ namespace VelleVan
                                 // becomes "R1" from the last parentheses. The class follows the
                                 // last "-" after the time, so "MR (08:00-08:10) MR-10A (R1)" gives 10A.
                                 Tuple<TimeSpan, TimeSpan> ti = GetPeriodByString(cutSess.Split(')').First().Split('(').Last());
-                                Session temp = new Session
+                                Session session = new Session
                                 {
                                     Name = cutSess,
                                     day = day,
@@ -1999,7 +1991,7 @@ namespace VelleVan
                                     teacher = "FT",
                                     classroom = cutSess.Split("(").Last().TrimEnd(')')
                                 };
-                                res[day] = temp;
+                                res[day] = session;
 
                             }
                         }
