@@ -374,93 +374,93 @@ namespace VelleVan
                         {
                             try
                             {
-                                HtmlDocument docString = new HtmlDocument();
-                                docString.LoadHtml(dayString);
+                                HtmlDocument cellDoc = new HtmlDocument();
+                                cellDoc.LoadHtml(dayString);
                                 // Cells containing an 'isntw' div hold two divs: the first is the
                                 // regular session and the second is the alternative one.
-                                if (docString.DocumentNode.SelectNodes("./div[contains(@class, 'isntw')]") != null)
+                                if (cellDoc.DocumentNode.SelectNodes("./div[contains(@class, 'isntw')]") != null)
                                 {
-                                    var ones = new Session() { day = j };
+                                    var session = new Session() { day = j };
                                     var time = GetPeriodByIndex(grade, name);
-                                    ones.startTime = time.Item1;
-                                    ones.endTime = time.Item2;
+                                    session.startTime = time.Item1;
+                                    session.endTime = time.Item2;
                                     bool activeFlag = true;
-                                    var actives = docString.DocumentNode.SelectNodes("./div")[0];
+                                    var actives = cellDoc.DocumentNode.SelectNodes("./div")[0];
                                     // The regular slot counts as filled only when its div has the
                                     // four child nodes read below. Otherwise activeFlag stays true,
                                     // and the alternative becomes the active session.
                                     if (actives.ChildNodes.Count >= 4)
                                     {
-                                        ones.Name = actives.ChildNodes[0].InnerText;
+                                        session.Name = actives.ChildNodes[0].InnerText;
                                         var teacherData = actives.ChildNodes[2].InnerText;
                                         // The teacher line is split on both parentheses. For
                                         // example, "(R101) (Mr A)" gives ["", "R101", " ", "Mr A",
                                         // ""], so index 1 is the room and index 3 is the teacher.
                                         // Fewer than two bracketed groups throws and skips the
                                         // cell.
-                                        ones.teacher = teacherData.Split(new[] { '(', ')' })[3];
-                                        ones.classroom = teacherData.Split(new[] { '(', ')' })[1];
-                                        ones.Id = actives.ChildNodes[3].InnerText;
+                                        session.teacher = teacherData.Split(new[] { '(', ')' })[3];
+                                        session.classroom = teacherData.Split(new[] { '(', ')' })[1];
+                                        session.Id = actives.ChildNodes[3].InnerText;
                                         // A name such as "Maths-10A" splits into subject "Maths"
                                         // and class "10A". A name without a dash becomes the
                                         // subject only.
-                                        var nameParts = ones.Name.Split('-');
+                                        var nameParts = session.Name.Split('-');
                                         if (nameParts.Length >= 2)
                                         {
-                                            ones.subjectName = nameParts[0];
-                                            ones.className = nameParts[1];
+                                            session.subjectName = nameParts[0];
+                                            session.className = nameParts[1];
                                         }
-                                        else ones.subjectName = ones.Name;
-                                        original[j].allSession.Add(ones);
-                                        original[j].activeSession.Add(ones);
+                                        else session.subjectName = session.Name;
+                                        original[j].allSession.Add(session);
+                                        original[j].activeSession.Add(session);
                                         activeFlag = false;
                                     }
-                                    var alters = new Session() { day = j, startTime = time.Item1, endTime = time.Item2 };
-                                    var alter = docString.DocumentNode.SelectNodes("./div")[1];
+                                    var altSession = new Session() { day = j, startTime = time.Item1, endTime = time.Item2 };
+                                    var alter = cellDoc.DocumentNode.SelectNodes("./div")[1];
                                     if (alter.ChildNodes.Count >= 4)
                                     {
-                                        alters.Name = alter.ChildNodes[0].InnerText;
+                                        altSession.Name = alter.ChildNodes[0].InnerText;
                                         var teacherData = alter.ChildNodes[2].InnerText;
-                                        alters.teacher = teacherData.Split(new[] { '(', ')' })[3];
-                                        alters.classroom = teacherData.Split(new[] { '(', ')' })[1];
-                                        alters.Id = alter.ChildNodes[3].InnerText;
-                                        alters.isAlt = true;
-                                        var nameParts = alters.Name.Split('-');
+                                        altSession.teacher = teacherData.Split(new[] { '(', ')' })[3];
+                                        altSession.classroom = teacherData.Split(new[] { '(', ')' })[1];
+                                        altSession.Id = alter.ChildNodes[3].InnerText;
+                                        altSession.isAlt = true;
+                                        var nameParts = altSession.Name.Split('-');
                                         if (nameParts.Length >= 2)
                                         {
-                                            alters.subjectName = nameParts[0];
-                                            alters.className = nameParts[1];
+                                            altSession.subjectName = nameParts[0];
+                                            altSession.className = nameParts[1];
                                         }
-                                        else alters.subjectName = alters.Name;
+                                        else altSession.subjectName = altSession.Name;
                                         // The alternative always goes into allSession. It goes
                                         // into activeSession only when there is no regular
                                         // session, and into altsession otherwise.
-                                        if (activeFlag) original[j].activeSession.Add(alters);
-                                        else original[j].altsession.Add(alters);
-                                        original[j].allSession.Add(alters);
+                                        if (activeFlag) original[j].activeSession.Add(altSession);
+                                        else original[j].altsession.Add(altSession);
+                                        original[j].allSession.Add(altSession);
                                     }
                                 }
-                                else if (docString.DocumentNode.SelectNodes("./div") != null)
+                                else if (cellDoc.DocumentNode.SelectNodes("./div") != null)
                                 {
-                                    var ones = new Session() { day = j };
+                                    var session = new Session() { day = j };
                                     var time = GetPeriodByIndex(grade, name);
-                                    ones.startTime = time.Item1;
-                                    ones.endTime = time.Item2;
+                                    session.startTime = time.Item1;
+                                    session.endTime = time.Item2;
                                     // A plain cell is read from the first child node of the
                                     // document with fixed child positions: name at 0, teacher line
                                     // at 2.
-                                    var actives = docString.DocumentNode.ChildNodes[0];
-                                    ones.Name = actives.ChildNodes[0].InnerText;
+                                    var actives = cellDoc.DocumentNode.ChildNodes[0];
+                                    session.Name = actives.ChildNodes[0].InnerText;
                                     var teacherData = actives.ChildNodes[2].InnerText;
-                                    ones.teacher = teacherData.Split(new[] { '(', ')' })[3];
-                                    ones.classroom = teacherData.Split(new[] { '(', ')' })[1];
-                                    var nameParts = ones.Name.Split('-');
+                                    session.teacher = teacherData.Split(new[] { '(', ')' })[3];
+                                    session.classroom = teacherData.Split(new[] { '(', ')' })[1];
+                                    var nameParts = session.Name.Split('-');
                                     if (nameParts.Length >= 2)
                                     {
-                                        ones.subjectName = nameParts[0];
-                                        ones.className = nameParts[1];
+                                        session.subjectName = nameParts[0];
+                                        session.className = nameParts[1];
                                     }
-                                    else ones.subjectName = ones.Name;
+                                    else session.subjectName = session.Name;
 
                                     // A session with the same name as the previous plain cell
                                     // extends the last entry's end time instead of adding a new
@@ -468,28 +468,28 @@ namespace VelleVan
                                     // 08:10–09:50 → 08:10–09:30 as one session.
                                     if (previous != null)
                                     {
-                                        if (previous.Name != ones.Name)
+                                        if (previous.Name != session.Name)
                                         {
-                                            original[j].allSession.Add(ones);
-                                            original[j].activeSession.Add(ones);
+                                            original[j].allSession.Add(session);
+                                            original[j].activeSession.Add(session);
                                         }
                                         else
                                         {
                                             // The last entries of both lists are assumed to be the
                                             // previous session. Two-slot cells in between do not
                                             // update previous, so they can break this assumption.
-                                            original[j].activeSession[original[j].activeSession.Count - 1].endTime = ones.endTime;
-                                            original[j].allSession[original[j].allSession.Count - 1].endTime = ones.endTime;
+                                            original[j].activeSession[original[j].activeSession.Count - 1].endTime = session.endTime;
+                                            original[j].allSession[original[j].allSession.Count - 1].endTime = session.endTime;
                                         }
                                     }
                                     else
                                     {
-                                        original[j].allSession.Add(ones);
-                                        original[j].activeSession.Add(ones);
+                                        original[j].allSession.Add(session);
+                                        original[j].activeSession.Add(session);
                                     }
                                     // Only plain cells update previous. Empty cells in between do
                                     // not, so the same class across a gap still merges.
-                                    previous = ones;
+                                    previous = session;
                                 }
                             }
                             catch (Exception e)
